@@ -1,0 +1,72 @@
+namespace Prirovio.CardManager.Core.Enums.Card
+{
+    /// <summary>
+    /// The request's method number. The service (CardReaderConnection) and the message handler
+    /// name their jobs differently; both sets are here, each name with its own value.
+    /// </summary>
+    public enum MethodType
+    {
+        ReadUniqueId = 1,
+        GetCardInfo,
+        ReadCard,
+        ReadCardMass,
+        ReadWaterNonLinear,
+        ReadWaterLinear,
+        ReadWaterLinearNew,
+        ReadWaterLinearTa3wey,
+        ReadPrepaidMeterOptical,
+        ListComPorts,
+        Reset,
+        WriteCard,
+        WriteCardMass,
+        WaterLinear,
+        WaterNonLinear,
+        WaterLinearNew,
+        WaterLinearTa3wey,
+        SingleItem,
+        SingleItemMass,
+        SingleItemTa3wey,
+        Write1107,
+        Write1107_1,
+        Write1107_2,
+        ChangeTariff,
+        workOrderIncome,
+        workOrderOutcome,
+        WriteCardOptical,
+        FormatCard,
+        ResetCardReader,
+        GetRetrievalWaterOldMeter,
+        MakeMassCheckCard,
+        ClearCard,
+        GetMachineSignature,
+        GetSignatureHash,
+
+        CardUniqueID,
+        Read,
+        EmbededAlgorithm,
+        MeterEndRetrive,
+        ReadMeterWithOptical,
+        GetComPorts,
+        Activation,
+        ChangeParameters,
+        NewConsumer,
+        Collection,
+        Reallocation,
+        Purchase,
+        Payment,
+        ResetTableCASH,
+        CancelPerchase,
+        ResetTable,
+        CancelLastCollection,
+        UpdateCARD101,
+        PurchaseCarryover,
+        BackupSystemData,
+        Write,
+        ClearEmergencyUnit,
+        Format,
+        ReadRetrievalWaterOldMeter,
+
+        Ogg_Card_Writing,
+        Format_Card
+    }
+}

@@ -1,0 +1,8 @@
+namespace Prirovio.CardManager.Core.Enums.Meter
+{
+    public enum EndianTypes
+    {
+        LittleEndian,
+        BigEndian
+    }
+}
