@@ -986,8 +986,8 @@ namespace Prirovio.DCRF
                                             ref byte aMegnaticTimes,
                                             ref byte aValveErrorTimes,
                                             ref byte aOpenCoverTimes,
-                                            ref DateTime aOpenCoverDate,
-                                            ref DateTime aSysTime);
+                                            out DateTime aOpenCoverDate,
+                                            out DateTime aSysTime);
 
         [DllImport("SWMultiMifareEGYWMDLL", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern int InitMassCheckCard(byte aReaderType);
@@ -1500,8 +1500,8 @@ namespace Prirovio.DCRF
                                             ref byte aMegnaticTimes,
                                             ref byte aValveErrorTimes,
                                             ref byte aOpenCoverTimes,
-                                            ref DateTime aOpenCoverDate,
-                                            ref DateTime aSysTime);
+                                            out DateTime aOpenCoverDate,
+                                            out DateTime aSysTime);
 
         [DllImport("SWMultiMifareEGYWMDLLV8", EntryPoint = "MakeMassCheckCard", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern int MakeMassCheckCardV8(byte aReaderType);
@@ -2036,7 +2036,7 @@ namespace Prirovio.DCRF
                 {
                     // This branch writes the open-cover count into aOpenBatteryTimes, while the
                     // other branch writes it into aOpenCoverTimes.
-                    status = ReadMassCheckCardDataV8(card.aReaderType, index, ref card.aCount, ref card.AreaNo, ref card.aConsumerID, ref card.aConsumerType, ref card.aBuyTimes, ref card.aOverdraftThreshold, ref card.aRemainWaring, ref card.aConsumedCredit, ref card.aConsumedCreditMothly, ref card.aOverdraftCredit, ref card.aRemainCredit, ref card.aQuantityTotal, ref card.aQuantityTotalNeg, ref card.ThisMonthMoney, ref card.ThisMonthQuantity, ref card.MonthQuantity[0], ref card.MonthQuantity[1], ref card.MonthQuantity[2], ref card.MonthQuantity[3], ref card.MonthQuantity[4], ref card.MonthQuantity[5], ref card.MonthQuantity[6], ref card.MonthQuantity[7], ref card.MonthQuantity[8], ref card.MonthQuantity[9], ref card.MonthQuantity[10], ref card.MonthQuantity[11], ref card.aMeterState, ref card.aBitWeekEndFri, ref card.aBitWeekEndSat, ref card.aWorkTimeStartHour, ref card.aWorkTimeStartMin, ref card.aWorkTimeEndHour, ref card.aWorkTimeEndMin, ref card.aBatErrorTimes, ref card.aMegnaticTimes, ref card.aValveErrorTimes, ref card.aOpenBatteryTimes, ref card.LastOpenDate, ref card.aSysTime);
+                    status = ReadMassCheckCardDataV8(card.aReaderType, index, ref card.aCount, ref card.AreaNo, ref card.aConsumerID, ref card.aConsumerType, ref card.aBuyTimes, ref card.aOverdraftThreshold, ref card.aRemainWaring, ref card.aConsumedCredit, ref card.aConsumedCreditMothly, ref card.aOverdraftCredit, ref card.aRemainCredit, ref card.aQuantityTotal, ref card.aQuantityTotalNeg, ref card.ThisMonthMoney, ref card.ThisMonthQuantity, ref card.MonthQuantity[0], ref card.MonthQuantity[1], ref card.MonthQuantity[2], ref card.MonthQuantity[3], ref card.MonthQuantity[4], ref card.MonthQuantity[5], ref card.MonthQuantity[6], ref card.MonthQuantity[7], ref card.MonthQuantity[8], ref card.MonthQuantity[9], ref card.MonthQuantity[10], ref card.MonthQuantity[11], ref card.aMeterState, ref card.aBitWeekEndFri, ref card.aBitWeekEndSat, ref card.aWorkTimeStartHour, ref card.aWorkTimeStartMin, ref card.aWorkTimeEndHour, ref card.aWorkTimeEndMin, ref card.aBatErrorTimes, ref card.aMegnaticTimes, ref card.aValveErrorTimes, ref card.aOpenBatteryTimes, out card.LastOpenDate, out card.aSysTime);
                     card.QuantityTotal = card.aQuantityTotal;
                     // OADate 0 is the OLE Automation base date. It is used here because neither
                     // mass-check call returns a battery date.
@@ -2052,7 +2052,7 @@ namespace Prirovio.DCRF
                         card = new WaterReadCard();
                         ReadCardBuffer(ref card);
                         ReadCardSN(card.aReaderType, ref card.aCardSN);
-                        status = ReadMassCheckCardDataV8(card.aReaderType, index, ref card.aCount, ref card.AreaNo, ref card.aConsumerID, ref card.aConsumerType, ref card.aBuyTimes, ref card.aOverdraftThreshold, ref card.aRemainWaring, ref card.aConsumedCredit, ref card.aConsumedCreditMothly, ref card.aOverdraftCredit, ref card.aRemainCredit, ref card.aQuantityTotal, ref card.aQuantityTotalNeg, ref card.ThisMonthMoney, ref card.ThisMonthQuantity, ref card.MonthQuantity[0], ref card.MonthQuantity[1], ref card.MonthQuantity[2], ref card.MonthQuantity[3], ref card.MonthQuantity[4], ref card.MonthQuantity[5], ref card.MonthQuantity[6], ref card.MonthQuantity[7], ref card.MonthQuantity[8], ref card.MonthQuantity[9], ref card.MonthQuantity[10], ref card.MonthQuantity[11], ref card.aMeterState, ref card.aBitWeekEndFri, ref card.aBitWeekEndSat, ref card.aWorkTimeStartHour, ref card.aWorkTimeStartMin, ref card.aWorkTimeEndHour, ref card.aWorkTimeEndMin, ref card.aBatErrorTimes, ref card.aMegnaticTimes, ref card.aValveErrorTimes, ref card.aOpenBatteryTimes, ref card.LastOpenDate, ref card.aSysTime);
+                        status = ReadMassCheckCardDataV8(card.aReaderType, index, ref card.aCount, ref card.AreaNo, ref card.aConsumerID, ref card.aConsumerType, ref card.aBuyTimes, ref card.aOverdraftThreshold, ref card.aRemainWaring, ref card.aConsumedCredit, ref card.aConsumedCreditMothly, ref card.aOverdraftCredit, ref card.aRemainCredit, ref card.aQuantityTotal, ref card.aQuantityTotalNeg, ref card.ThisMonthMoney, ref card.ThisMonthQuantity, ref card.MonthQuantity[0], ref card.MonthQuantity[1], ref card.MonthQuantity[2], ref card.MonthQuantity[3], ref card.MonthQuantity[4], ref card.MonthQuantity[5], ref card.MonthQuantity[6], ref card.MonthQuantity[7], ref card.MonthQuantity[8], ref card.MonthQuantity[9], ref card.MonthQuantity[10], ref card.MonthQuantity[11], ref card.aMeterState, ref card.aBitWeekEndFri, ref card.aBitWeekEndSat, ref card.aWorkTimeStartHour, ref card.aWorkTimeStartMin, ref card.aWorkTimeEndHour, ref card.aWorkTimeEndMin, ref card.aBatErrorTimes, ref card.aMegnaticTimes, ref card.aValveErrorTimes, ref card.aOpenBatteryTimes, out card.LastOpenDate, out card.aSysTime);
                         card.QuantityTotal = card.aQuantityTotal;
                         card.LastBatteryDate = DateTime.FromOADate(0d);
                         card.ret = (short)status;
@@ -2061,7 +2061,7 @@ namespace Prirovio.DCRF
                 }
                 else
                 {
-                    status = ReadMassCheckCardData(card.aReaderType, index, ref card.aCount, ref card.AreaNo, ref card.aConsumerID, ref card.aConsumerType, ref card.aBuyTimesMeter, ref card.aOverdraftThreshold, ref card.aRemainWaring, ref card.aConsumedCredit, ref card.aConsumedCreditMothly, ref card.aOverdraftCredit, ref card.aRemainCredit, ref card.aQuantityTotal, ref card.aQuantityTotalNeg, ref card.ThisMonthMoney, ref card.ThisMonthQuantity, ref card.MonthQuantity[0], ref card.MonthQuantity[1], ref card.MonthQuantity[2], ref card.MonthQuantity[3], ref card.MonthQuantity[4], ref card.MonthQuantity[5], ref card.MonthQuantity[6], ref card.MonthQuantity[7], ref card.MonthQuantity[8], ref card.MonthQuantity[9], ref card.MonthQuantity[10], ref card.MonthQuantity[11], ref card.aMeterState, ref card.aBitWeekEndFri, ref card.aBitWeekEndSat, ref card.aWorkTimeStartHour, ref card.aWorkTimeStartMin, ref card.aWorkTimeEndHour, ref card.aWorkTimeEndMin, ref card.aBatErrorTimes, ref card.aMegnaticTimes, ref card.aValveErrorTimes, ref card.aOpenCoverTimes, ref card.LastOpenDate, ref card.aSysTime);
+                    status = ReadMassCheckCardData(card.aReaderType, index, ref card.aCount, ref card.AreaNo, ref card.aConsumerID, ref card.aConsumerType, ref card.aBuyTimesMeter, ref card.aOverdraftThreshold, ref card.aRemainWaring, ref card.aConsumedCredit, ref card.aConsumedCreditMothly, ref card.aOverdraftCredit, ref card.aRemainCredit, ref card.aQuantityTotal, ref card.aQuantityTotalNeg, ref card.ThisMonthMoney, ref card.ThisMonthQuantity, ref card.MonthQuantity[0], ref card.MonthQuantity[1], ref card.MonthQuantity[2], ref card.MonthQuantity[3], ref card.MonthQuantity[4], ref card.MonthQuantity[5], ref card.MonthQuantity[6], ref card.MonthQuantity[7], ref card.MonthQuantity[8], ref card.MonthQuantity[9], ref card.MonthQuantity[10], ref card.MonthQuantity[11], ref card.aMeterState, ref card.aBitWeekEndFri, ref card.aBitWeekEndSat, ref card.aWorkTimeStartHour, ref card.aWorkTimeStartMin, ref card.aWorkTimeEndHour, ref card.aWorkTimeEndMin, ref card.aBatErrorTimes, ref card.aMegnaticTimes, ref card.aValveErrorTimes, ref card.aOpenCoverTimes, out card.LastOpenDate, out card.aSysTime);
                     card.QuantityTotal = card.aQuantityTotal;
                     card.LastBatteryDate = DateTime.FromOADate(0d);
                     card.ret = (short)status;
@@ -2072,7 +2072,7 @@ namespace Prirovio.DCRF
                     {
                         card = new WaterReadCard();
                         ReadCardBuffer(ref card);
-                        status = ReadMassCheckCardData(card.aReaderType, index, ref card.aCount, ref card.AreaNo, ref card.aConsumerID, ref card.aConsumerType, ref card.aBuyTimesMeter, ref card.aOverdraftThreshold, ref card.aRemainWaring, ref card.aConsumedCredit, ref card.aConsumedCreditMothly, ref card.aOverdraftCredit, ref card.aRemainCredit, ref card.aQuantityTotal, ref card.aQuantityTotalNeg, ref card.ThisMonthMoney, ref card.ThisMonthQuantity, ref card.MonthQuantity[0], ref card.MonthQuantity[1], ref card.MonthQuantity[2], ref card.MonthQuantity[3], ref card.MonthQuantity[4], ref card.MonthQuantity[5], ref card.MonthQuantity[6], ref card.MonthQuantity[7], ref card.MonthQuantity[8], ref card.MonthQuantity[9], ref card.MonthQuantity[10], ref card.MonthQuantity[11], ref card.aMeterState, ref card.aBitWeekEndFri, ref card.aBitWeekEndSat, ref card.aWorkTimeStartHour, ref card.aWorkTimeStartMin, ref card.aWorkTimeEndHour, ref card.aWorkTimeEndMin, ref card.aBatErrorTimes, ref card.aMegnaticTimes, ref card.aValveErrorTimes, ref card.aOpenCoverTimes, ref card.LastOpenDate, ref card.aSysTime);
+                        status = ReadMassCheckCardData(card.aReaderType, index, ref card.aCount, ref card.AreaNo, ref card.aConsumerID, ref card.aConsumerType, ref card.aBuyTimesMeter, ref card.aOverdraftThreshold, ref card.aRemainWaring, ref card.aConsumedCredit, ref card.aConsumedCreditMothly, ref card.aOverdraftCredit, ref card.aRemainCredit, ref card.aQuantityTotal, ref card.aQuantityTotalNeg, ref card.ThisMonthMoney, ref card.ThisMonthQuantity, ref card.MonthQuantity[0], ref card.MonthQuantity[1], ref card.MonthQuantity[2], ref card.MonthQuantity[3], ref card.MonthQuantity[4], ref card.MonthQuantity[5], ref card.MonthQuantity[6], ref card.MonthQuantity[7], ref card.MonthQuantity[8], ref card.MonthQuantity[9], ref card.MonthQuantity[10], ref card.MonthQuantity[11], ref card.aMeterState, ref card.aBitWeekEndFri, ref card.aBitWeekEndSat, ref card.aWorkTimeStartHour, ref card.aWorkTimeStartMin, ref card.aWorkTimeEndHour, ref card.aWorkTimeEndMin, ref card.aBatErrorTimes, ref card.aMegnaticTimes, ref card.aValveErrorTimes, ref card.aOpenCoverTimes, out card.LastOpenDate, out card.aSysTime);
                         card.QuantityTotal = card.aQuantityTotal;
                         card.LastBatteryDate = DateTime.FromOADate(0d);
                         card.ret = (short)status;
@@ -2137,6 +2137,9 @@ namespace Prirovio.DCRF
             Water_EGRFID_V8_1_25_Inch = 3,
             [Description("Vendors cards")]
             Water_Tender2020 = 4,
+            V5 = Water_EGRFID,
+            V6 = Water_EGRFID_V8_1_25_Inch,
+            V7 = Water_Tender2020,
         }
     }
 }

@@ -1,5 +1,3 @@
-using Prirovio.CardManager.Core.Readers;
-using Prirovio.CardManager.Core.Readers.Extensions;
 
 namespace Prirovio.DCRF
 {

@@ -1,4 +1,3 @@
-using Prirovio.CardManager.Core.Readers.Reflections;
 
 namespace Prirovio.DCRF
 {

@@ -107,6 +107,11 @@ namespace Prirovio.DCRF
         ClientCard = 29,
         MaintainCard = 30,
         ConfigurationCard = 31,
+        ReadCheckSum = 32,
+        ReadZeroSector = 33,
+        ReadAllData = 34,
+        ReadMassCheckCard = 35,
+        ReadRetrication = 36,
     }
 
 
