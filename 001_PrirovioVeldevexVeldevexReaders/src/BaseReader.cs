@@ -67,6 +67,11 @@ namespace Prirovio.Veldevex.VeldevexReaders
 
         protected string[] CardTypeName;
 
+        /// <summary>
+        /// Size of the command and reply buffers the derived readers give each transmit.
+        /// </summary>
+        protected const int intBufferSize = MCardDeclarations.intBufferSize;
+
         public ArrayList ReaderList
         {
             get
@@ -1169,7 +1174,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
                     EndMemoryCardProcess();
                     return;
                 }
-                lReturn = System.Convert.ToInt64(MCardDeclarations.MCardShutdown(mMCardContext));
+                lReturn = MCardDeclarations.MCardShutdown(mMCardContext).ToInt64();
                 if (lReturn != 0)
                 {
                     EndMemoryCardProcess();
@@ -1387,7 +1392,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 EndMemoryCardProcess();
                 return 1;
             }
-            lReturn = System.Convert.ToInt64(MCardDeclarations.MCardShutdown(mMCardContext));
+            lReturn = MCardDeclarations.MCardShutdown(mMCardContext).ToInt64();
             if (lReturn != 0)
             {
                 EndMemoryCardProcess();

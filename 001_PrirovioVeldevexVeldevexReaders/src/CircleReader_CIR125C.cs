@@ -660,7 +660,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
             }
 
 
-            lReturn = Convert.ToInt64(MCardDeclarations.MCardShutdown(mMCardContext));
+            lReturn = MCardDeclarations.MCardShutdown(mMCardContext).ToInt64();
             if (lReturn != 0)
             {
                 EndMemoryCardProcess();

@@ -7,7 +7,7 @@
 
 const char *dev_path(const char *name)
 {
-    static char path[4096];
+    static __thread char path[4096];
     const char *dir = getenv("PRIROVIO_DEVICE");
     if (!dir || !*dir)
         return NULL;

@@ -14,7 +14,7 @@
 #ifndef PRIROVIO_DEVICE_H
 #define PRIROVIO_DEVICE_H
 
-/* Path of a file in the device folder; NULL when PRIROVIO_DEVICE is not set. */
+/* Path of a file in the device folder (one buffer per thread); NULL when PRIROVIO_DEVICE is not set. */
 const char *dev_path(const char *name);
 int dev_exists(const char *name);
 /* Whole file into buf; bytes read, or -1 when absent. */
