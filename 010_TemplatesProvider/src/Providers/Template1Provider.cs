@@ -4,8 +4,10 @@ namespace TemplatesProvider.Providers
     using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
+    using Prirovio.DCRF;
     using TemplatesProvider.Factory;
     using TemplatesProvider.Models;
+    using DateTime = System.DateTime;
 
     /// <summary>
     /// Forwards card reads and writes to the Template1 module for one vendor and meter, found by

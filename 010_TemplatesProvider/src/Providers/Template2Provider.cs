@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using DALVAREL.Models;
+using Prirovio.DCRF;
 using TemplatesProvider.Factory;
 using TemplatesProvider.Models;
 using DateTime = System.DateTime;
