@@ -1,3 +1,4 @@
+using DALVAREL.Models;
 namespace BridaNo
 {
     /// <summary>

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using Template1.Enums;
-using Template1.Models;
+using DALVAREL.Enums;
+using DALVAREL.Models;
 
 namespace Template1.Common
 {

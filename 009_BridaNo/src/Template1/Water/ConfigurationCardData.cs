@@ -1,6 +1,7 @@
 using System.Collections.Generic;
-using Template1.Enums;
-using Template1.Models;
+using DALVAREL.Enums;
+using DALVAREL.Models;
+using TemplatesProvider.Models;
 
 namespace Template1.Water
 {

@@ -1,5 +1,6 @@
-using Template1.Models;
-using Template1.Enums;
+using DALVAREL.Models;
+using TemplatesProvider.Models;
+using DALVAREL.Enums;
 
 namespace Template1.Water
 {

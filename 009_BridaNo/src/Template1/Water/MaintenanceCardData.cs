@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Template1.Models;
-using Template1.Enums;
+using DALVAREL.Models;
+using TemplatesProvider.Models;
+using Models = TemplatesProvider.Models;
+using DALVAREL.Enums;
 
 namespace Template1.Water
 {

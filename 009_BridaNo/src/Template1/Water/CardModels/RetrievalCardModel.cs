@@ -1,5 +1,6 @@
-using Template1.Enums;
-using Template1.Models;
+using DALVAREL.Enums;
+using DALVAREL.Models;
+using TemplatesProvider.Models;
 
 namespace Template1.Water.CardModels
 {

@@ -1,4 +1,4 @@
-using BridaNo;
+using DALVAREL.Models;
 
 namespace BridgeTool.JsCommunication.Models.CPUCardData
 {
