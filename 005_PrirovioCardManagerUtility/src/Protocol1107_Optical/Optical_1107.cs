@@ -614,9 +614,9 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
 
         private int Get_BaudRateValue(BaudRates baudRate)
         {
-            // The baud rate is parsed from the enum name after a 3-character prefix, for example
+            // The baud rate is parsed from the enum name after its 2-character prefix "br", for example
             // "br9600" gives 9600, so every member must follow that naming.
-            return int.Parse(baudRate.ToString().Substring(3, baudRate.ToString().Length - 3));
+            return int.Parse(baudRate.ToString().Substring(2, baudRate.ToString().Length - 2));
         }//Get_BaudRateValue
 
         /// <summary>
