@@ -555,8 +555,10 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
             serialPort.BaudRate = 300;
             serialPort.DataBits = 7;
             serialPort.Parity = Parity.Even;
-            serialPort.DiscardNull = false;
-            serialPort.ParityReplace = (byte)(0);
+            // Mono implements neither setter (both throw NotImplementedException) and already does
+            // what they ask: it keeps null bytes and replaces none that has a parity error.
+            if (Type.GetType("Mono.Runtime") == null) serialPort.DiscardNull = false;
+            if (Type.GetType("Mono.Runtime") == null) serialPort.ParityReplace = (byte)(0);
             serialPort.ReadTimeout = 5000; //5000 milliseconds
             serialPort.RtsEnable = true;
             serialPort.PortName = ComPort;
@@ -614,9 +616,9 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
 
         private int Get_BaudRateValue(BaudRates baudRate)
         {
-            // The baud rate is parsed from the enum name after a 3-character prefix, for example
+            // The baud rate is parsed from the enum name after its 2-character prefix "br", for example
             // "br9600" gives 9600, so every member must follow that naming.
-            return int.Parse(baudRate.ToString().Substring(3, baudRate.ToString().Length - 3));
+            return int.Parse(baudRate.ToString().Substring(2, baudRate.ToString().Length - 2));
         }//Get_BaudRateValue
 
         /// <summary>
