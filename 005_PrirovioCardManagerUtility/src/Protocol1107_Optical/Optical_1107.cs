@@ -557,8 +557,11 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
             serialPort.Parity = Parity.Even;
             // Mono implements neither setter (both throw NotImplementedException) and already does
             // what they ask: it keeps null bytes and replaces none that has a parity error.
-            if (Type.GetType("Mono.Runtime") == null) serialPort.DiscardNull = false;
-            if (Type.GetType("Mono.Runtime") == null) serialPort.ParityReplace = (byte)(0);
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                serialPort.DiscardNull = false;
+                serialPort.ParityReplace = (byte)(0);
+            }
             serialPort.ReadTimeout = 5000; //5000 milliseconds
             serialPort.RtsEnable = true;
             serialPort.PortName = ComPort;
