@@ -3,7 +3,7 @@
  * answering the commands the readers send on the card's memory (device.h: reader, atr, memory,
  * uid). Windows ABI: DWORDs, results and handles are 32-bit. Exports the calls the code makes:
  * SCardEstablishContext, SCardReleaseContext, SCardListReadersA, SCardGetStatusChangeA,
- * SCardConnectA, SCardDisconnect, SCardTransmit.
+ * SCardConnectA, SCardDisconnect, SCardTransmit, SCardGetAttrib (the card's ATR).
  *
  * The reader: `reader` (no file: no reader). The card: `atr` (no file: no card; empty: a mute
  * card). The size of `memory` is the card's size. What the card is follows from its ATR:
@@ -50,8 +50,10 @@ typedef uint32_t DWORD;
 #define SCARD_E_TIMEOUT 0x8010000A
 #define SCARD_E_NO_SMARTCARD 0x8010000C
 #define SCARD_E_PROTOCOL_MISMATCH 0x8010000F
+#define SCARD_E_UNSUPPORTED_FEATURE 0x80100022
 #define SCARD_E_NO_READERS_AVAILABLE 0x8010002E
 #define SCARD_W_REMOVED_CARD 0x80100069
+#define SCARD_ATTR_ATR_STRING 0x00090303
 
 #define STATE_IGNORE 0x1
 #define STATE_CHANGED 0x2
@@ -470,6 +472,30 @@ LONG SCardTransmit(DWORD card, const SCARD_IO_REQUEST *send_pci, const unsigned 
             memcpy(reply, out, n);
         *reply_len = n;
     }
+    pthread_mutex_unlock(&lock);
+    return result;
+}
+
+/* The card's ATR (the one attribute asked for) on a connection. A null buffer asks for the size. */
+LONG SCardGetAttrib(DWORD card, DWORD attribute, unsigned char *value, DWORD *length)
+{
+    unsigned char atr[36];
+    DWORD atr_len;
+    char reader[256];
+    LONG result = 0;
+    pthread_mutex_lock(&lock);
+    if (!conn_of(card))
+        result = SCARD_E_INVALID_HANDLE;
+    else if (attribute != SCARD_ATTR_ATR_STRING)
+        result = SCARD_E_UNSUPPORTED_FEATURE;
+    else if (dev_text("reader", reader, sizeof reader) <= 0 || !(reader_state(reader, atr, &atr_len) & STATE_PRESENT))
+        result = SCARD_W_REMOVED_CARD;
+    else if (value && *length < atr_len)
+        result = SCARD_E_INSUFFICIENT_BUFFER;
+    else if (value)
+        memcpy(value, atr, atr_len);
+    if (result == 0 || result == (LONG)SCARD_E_INSUFFICIENT_BUFFER)
+        *length = atr_len;
     pthread_mutex_unlock(&lock);
     return result;
 }

@@ -9,13 +9,13 @@ using Prirovio.CardManager.CardReaders.Interface;
 using Prirovio.CardManager.Core.Enums.Reader;
 using TemplatesProvider.Providers;
 using TemplatesProvider.Models;
-using TemplatesProvider.Models.Reading;
+using DALVAREL.Models;
 using System.Linq;
 using System.ComponentModel;
 
 namespace Prirovio.CardManager.CardReaders.Receiver
 {
-    public class DCRFReader : ICardReader, ICommunicate, IReadable, IWritable, IReaderLogger, IState
+    public class DCRFReader : ICardReader, ICommunicate, IReadable, IWritable, Core.Abstractions.IReaderLogger, IState
     {
         #region ICardReader Properties
 

@@ -434,9 +434,9 @@ namespace Prirovio.CardManager.CardReaders.Receiver
 
                 Connect();
 
-                for (int i = 0; i < size; i = i + 255)
+                for (int i = 0; i + 255 <= size; i = i + 255)
                 {
-                    index = i;
+                    index = i + 255;
                     APDUResponse resp = ApduPlayer.ProcessCommand("Read Binary", BuildParam(i.ToString(), "0", "255", ""));
 
                     if (resp.Data != null)
@@ -448,10 +448,9 @@ namespace Prirovio.CardManager.CardReaders.Receiver
 
                 try
                 {
-                    // After the loop, index is the last step's start. For size=600 the steps begin
-                    // at 0, 255 and 510, and 510+255>600, so bytes 510..599 are read a second time
-                    // with Le=90 and appended again.
-                    if ((index + 255) > size)
+                    // After the loop, index is where the whole 255-byte steps end. For size=600 the
+                    // steps read 0..509, and bytes 510..599 are read here with Le=90.
+                    if (index < size)
                     {
                         APDUResponse resp = ApduPlayer.ProcessCommand("Read Binary", BuildParam(index.ToString(), "0", Convert.ToString(size - index), ""));
 

@@ -6,10 +6,8 @@ using Prirovio.Veldevex.VeldevexReaders;
 using Prirovio.CardManager.Core.Enums.Card;
 using Prirovio.CardManager.Core.Enums.Reader;
 using Prirovio.CardManager.Infrastructure;
-using Prirovio.CardManager.Core.Enums.Registration;
 using System.Globalization;
 using Microsoft.Win32;
-using Prirovio.CardManager.CardReaders.Receiver.PSAMSecMemory;
 using Prirovio.Veldevex;
 
 namespace Prirovio.CardManager.CardReaders.Receiver.SmartReaders
