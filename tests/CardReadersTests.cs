@@ -55,6 +55,12 @@ namespace Prirovio.Tests
                 Assert.Equal(new byte[] { 4, 5 }, new[] { data[64 + 15], data[64 + 31] });   // sector 1, blocks 4 and 5
                 Assert.False(reader.IsNewCard(out _));
 
+                var image = device.Read("memory").Take(128).ToArray();   // sectors 0 and 1 with their trailers
+                for (int i = 16; i < 128; i++)
+                    image[i] = i % 64 < 48 ? (byte)(i + 1) : image[i];
+                Assert.True(reader.Write(image));
+                Assert.Equal(image.Skip(16), device.Read("memory").Skip(16).Take(112));
+
                 Assert.True(reader.FormatCard(1));
                 Assert.True(reader.IsNewCard(out _));
                 Assert.Equal(new byte[16], device.Read("memory").Skip(6 * 16).Take(16));
@@ -62,16 +68,11 @@ namespace Prirovio.Tests
             }
         }
 
-        /// <summary>
-        /// The Circle reader (001 CircleReader) sends the data area's 255-byte pieces in frames
-        /// whose one-byte length cannot hold them, and wants 90 FF after writing the PIN where the
-        /// PC/SC stand-in answers 90 00: its Write does not complete.
-        /// </summary>
         [Theory]
-        [InlineData("Circle CIR315 Dual 0", typeof(CircleSmartReader), CardReaderType.Circle_CIR315Dual, false)]
-        [InlineData("Identiv SCR3311 Smart Card Reader 0", typeof(VeldevexSmartReader), CardReaderType.VELDEVEX_SCR3311, true)]
-        [InlineData("OMNIKEY CardMan 3x21 0", typeof(OmniKeySmartReader), CardReaderType.OEM_3321, true)]
-        public void MemoryCardGivesSmartReader(string readerName, Type readerClass, CardReaderType readerType, bool writes)
+        [InlineData("Circle CIR315 Dual 0", typeof(CircleSmartReader), CardReaderType.Circle_CIR315Dual)]
+        [InlineData("Identiv SCR3311 Smart Card Reader 0", typeof(VeldevexSmartReader), CardReaderType.VELDEVEX_SCR3311)]
+        [InlineData("OMNIKEY CardMan 3x21 0", typeof(OmniKeySmartReader), CardReaderType.OEM_3321)]
+        public void MemoryCardGivesSmartReader(string readerName, Type readerClass, CardReaderType readerType)
         {
             var memory = new byte[1024];
             new byte[] { 0xFF, 0x12, 0x34 }.CopyTo(memory, 0x3FD);   // error counter, PIN
@@ -86,14 +87,10 @@ namespace Prirovio.Tests
                 Assert.True(reader.PresentPin("1234"));
                 reader.SetCardKey(reader is CircleSmartReader ? "EjQ=|EjQ=" : "1234|1234");
                 var buffer = Enumerable.Range(0, 1024).Select(i => (byte)(i % 100 + 1)).ToArray();
-                bool written = reader.Write(buffer);
+                Assert.True(reader.Write(buffer));
                 var card = device.Read("memory");
                 Assert.Equal(buffer.Skip(4).Take(2).Concat(buffer.Skip(8).Take(13)), card.Skip(4).Take(2).Concat(card.Skip(8).Take(13)));
-                if (writes)
-                {
-                    Assert.True(written);
-                    Assert.Equal(buffer.Skip(27).Take(990), card.Skip(27).Take(990));
-                }
+                Assert.Equal(buffer.Skip(27).Take(990), card.Skip(27).Take(990));
                 Assert.Equal(card.Take(1021), reader.Read(1024).Take(1021));
                 reader.Disconnect();
             }

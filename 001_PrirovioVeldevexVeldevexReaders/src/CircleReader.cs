@@ -493,6 +493,10 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// </summary>
         public override int DoWriteCard(short StartingAddress, string Data)
         {
+            // A frame's one-byte length covers 33, the address and at most 252 data bytes, so
+            // longer data goes in several frames.
+            if (Data.Length > 504)
+                return DoWriteCard(StartingAddress, Data.Substring(0, 504)) | DoWriteCard((short)(StartingAddress + 252), Data.Substring(504));
             // Math.Round on an odd hex length rounds to even, so a 5-digit string counts as 2
             // bytes.
             long EndByte = (long)Math.Round(Data.Length / 2d);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 
 namespace Prirovio.Veldevex.VeldevexReaders
@@ -9,12 +10,12 @@ namespace Prirovio.Veldevex.VeldevexReaders
     public static class TTools
     {
         /// <summary>
-        /// Reads hex digits two by two into Buffer, whatever spaces stand between them: "FF B0
-        /// 00" and "FFB000" both give FF B0 00. Returns the number of bytes written.
+        /// Reads hex digits two by two into Buffer, skipping whatever else stands between them:
+        /// "FF B0 00" and "FFB000" both give FF B0 00. Returns the number of bytes written.
         /// </summary>
         public static int HexStringToByteArray(string HexString, byte[] Buffer)
         {
-            string digits = HexString.Replace(" ", "");
+            string digits = new string(HexString.Where(Uri.IsHexDigit).ToArray());
             int count = digits.Length / 2;
             for (int i = 0; i < count; i++)
             {

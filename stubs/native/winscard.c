@@ -30,7 +30,8 @@
  *   FF B0 hi lo Le, FF D0 hi lo Lc data     memory card: read / write bytes
  *   FF 20 00 00 02 pin        memory card: present the PIN: 90 and the error counter (FF: right)
  *   FF D2 hi lo 02 pin        memory card: change the PIN (written at hi lo, 03 FE)
- *   FF AB 01 01 Lc cmd ..     memory card frames: 0E hi lo n read, 33 hi lo data write, 20 pin
+ *   FF AB 01 01 Lc cmd ..     memory card frames: 0E hi lo n read, 33 hi lo data write, 20 pin;
+ *                             a write answers 90 and the error counter, as a PIN check does
  *   00 A4 P1 P2 Lc name, 00 B0 P1 P2 Le, 00 D6 P1 P2 Lc data   ISO select, read / update binary
  */
 #include "device.h"
@@ -440,8 +441,12 @@ static int answer(connection *c, const unsigned char *a, int len, unsigned char 
             return sw(out, 0, 0x6A, 0x81);
         if (data[0] == 0x0E && lc == 4)
             return memory_rw(c, data[1] << 8 | data[2], data[3] ? data[3] : 256, NULL, out);
-        if (data[0] == 0x33 && lc >= 3)
-            return memory_rw(c, data[1] << 8 | data[2], lc - 3, data + 3, out);
+        if (data[0] == 0x33 && lc >= 3) {
+            int n = memory_rw(c, data[1] << 8 | data[2], lc - 3, data + 3, out);
+            if (out[0] == 0x90 && mem_size >= 0x400)
+                out[1] = mem[0x3FD];
+            return n;
+        }
         if (data[0] == 0x20)
             return memory_verify(c, data + 1, lc - 1, out);
         return sw(out, 0, 0x6A, 0x81);
