@@ -1,0 +1,8 @@
+namespace Prirovio.CardReader.Logging
+{
+    public interface ILogger
+    {
+        void Info(string message);
+        void Error(string message);
+    }
+}
