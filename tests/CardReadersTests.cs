@@ -19,7 +19,7 @@ namespace Prirovio.Tests
         }
 
         /// <summary>A card in the PC/SC reader (stubs/native/winscard.c).</summary>
-        private static Device PcscCard(string readerName, string atr, byte[] memory)
+        internal static Device PcscCard(string readerName, string atr, byte[] memory)
         {
             var device = new Device();
             device.Write("reader", readerName);
@@ -29,7 +29,7 @@ namespace Prirovio.Tests
         }
 
         /// <summary>A Mifare 1K card: serial A1B2C3D4 in block 0, transport keys, data block b ends with byte b.</summary>
-        private static Device MifareCard(string readerName)
+        internal static Device MifareCard(string readerName)
         {
             var memory = new byte[1024];
             for (int block = 0; block < 64; block++)
@@ -113,7 +113,7 @@ namespace Prirovio.Tests
         }
 
         /// <summary>A card in the Decard reader (stubs/native/decard.h) with its vendor identifier.</summary>
-        private static Device DecardCard(byte vendor)
+        internal static Device DecardCard(byte vendor)
         {
             var device = new Device();
             device.Write("dcrf", "");

@@ -3,21 +3,9 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Prirovio.CardManager.Core;
 using Prirovio.CardManager.Core.Abstractions;
-using Prirovio.CardManager.Core.Constants;
-using Prirovio.CardManager.Core.Entities;
-using Prirovio.CardManager.Core.Entities.Card;
 using Prirovio.CardManager.Core.Enums.Card;
-using Prirovio.CardManager.Core.Helpers;
-using Prirovio.CardManager.Utility.Abstract;
-using Prirovio.CardManager.CardReaders.Contact;
 using Prirovio.CardManager.CardReaders.Receiver;
-using Prirovio.CardManager.Infrastructure.Store.Models;
-using Prirovio.CardManager.Utility.Helpers;
-using Prirovio.CardManager.Utility.Entities;
 using System.Linq;
-using Prirovio.CardManager.Core.JsonHelpers.OggCardData;
-using Prirovio.GemCard.Concrete;
-using SmartCardReaders;
 using Prirovio.Veldevex.VeldevexReaders;
 
 namespace Prirovio.CardManager.Utility
@@ -88,7 +76,7 @@ namespace Prirovio.CardManager.Utility
 
                         FireErrorOccured("Error while reading card: Card type changed");
 
-                            FireErrorOccured($"Required {cardConnectionType} {cardSize} - Found {CardReader.CardConnectionType} {(CardSize)this.CardReaderInstance.CardSize}");
+                            FireErrorOccured($"Required {cardConnectionType} {cardSize} - Found {CardReader.CardConnectionType} {(CardSize)CardReaderInstance.CardSize}");
 
                         // The error text names the size and connection type the request expects,
                         // for example " - use CONTACT <size>".

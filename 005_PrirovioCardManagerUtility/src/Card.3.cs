@@ -4,7 +4,6 @@ using Prirovio.CardManager.Core.Abstractions;
 using Prirovio.CardManager.Core.Enums.Meter;
 using Prirovio.CardManager.Core.Enums.Card;
 using System.Dynamic;
-using Prirovio.CardManager.Core.Enums.Commands;
 using System.IO.Ports;
 
 namespace Prirovio.CardManager.Utility

@@ -5,13 +5,7 @@ using System.Security.Cryptography;
 using System.IO;
 using Prirovio.CardManager.CardReaders;
 using Prirovio.CardManager.Core;
-using Prirovio.CardManager.Core.EMV;
-using Prirovio.CardManager.Core.EMV.Common;
-using Prirovio.CardManager.Core.EMV.PureEMV;
 using System.Linq;
-using Prirovio.CardManager.Core.EMV.Banking;
-using Prirovio.CardManager.Core.EMV.RSA;
-using Prirovio.CardManager.Core.EMV.Csa;
 using System.Security.Principal;
 using Newtonsoft.Json;
 namespace Prirovio.CardManager.Utility
@@ -27,8 +21,8 @@ namespace Prirovio.CardManager.Utility
                 var data = JsonConvert.DeserializeObject<dynamic>(message);
                 string termianlId, clientId, hashSequnce, sessionKey, passKey, initalVector, terminalSerial;
                 terminalSerial = "xdfasdfsdf";
-                clientId = data.VendorId.toString();
-                termianlId = data.TerminalId.toString();
+                clientId = data.VendorId.ToString();
+                termianlId = data.TerminalId.ToString();
                 sessionKey = data.sessionKey;
                 initalVector = "BASE64_KEY_PART_PLACEHOLDER";
                 passKey = "BASE64_IV_PLACEHOLDER";

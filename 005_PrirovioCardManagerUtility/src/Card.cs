@@ -201,7 +201,7 @@ namespace Prirovio.CardManager.Utility
                     value.Add(new KeyValuePair<string, byte[]>("CardSize", cardSize));
 
                     string workflow = null;
-                    var isNewCard = CardReader.IsNewCard(ref workflow);
+                    var isNewCard = CardReader.IsNewCard(out workflow);
                     // New-card state is sent as a single byte, 1 for a new card and 0 otherwise.
                     value.Add(new KeyValuePair<string, byte[]>("IsNewCard", new byte[] { Convert.ToByte(isNewCard ? 1 : 0) }));
                     FireActionOccured($"New card: {isNewCard}");

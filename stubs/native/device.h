@@ -4,7 +4,8 @@
  * No card reader, card or meter is on the machine. The folder named by the environment variable
  * PRIROVIO_DEVICE holds the virtual reader and its card as plain files, so that separate stand-in
  * libraries see one card. Files shared by all stand-ins:
- *   reader  name of the PC/SC reader (text); no file: no PC/SC reader
+ *   reader  names of the PC/SC readers (text, one a line; the card is in the last); no file: no
+ *           PC/SC reader
  *   atr     ATR of the card in that reader (hex text); no file: no card
  *   memory  the card's memory (raw bytes): a Mifare card block after block, 16 bytes each,
  *           sector trailers included; a memory card byte after byte

@@ -1,12 +1,13 @@
 /*
- * Stand-in for winscard.dll (PC/SC): one reader with the card of the PRIROVIO_DEVICE folder,
+ * Stand-in for winscard.dll (PC/SC): readers, one with the card of the PRIROVIO_DEVICE folder,
  * answering the commands the readers send on the card's memory (device.h: reader, atr, memory,
  * uid). Windows ABI: DWORDs, results and handles are 32-bit. Exports the calls the code makes:
  * SCardEstablishContext, SCardReleaseContext, SCardListReadersA, SCardGetStatusChangeA,
  * SCardConnectA, SCardDisconnect, SCardTransmit, SCardGetAttrib (the card's ATR).
  *
- * The reader: `reader` (no file: no reader). The card: `atr` (no file: no card; empty: a mute
- * card). The size of `memory` is the card's size. What the card is follows from its ATR:
+ * The readers: `reader`, one name a line (no file: no reader); the card is in the last one.
+ * The card: `atr` (no file: no card; empty: a mute card). The size of `memory` is the card's
+ * size. What the card is follows from its ATR:
  *   Mifare Classic  a PC/SC storage-card ATR (3B 8F 80 01 80 4F 0C A0 00 00 03 06 ..) for
  *                   ISO 14443 A part 3 (byte 12 = 03): `memory` holds the blocks, 16 bytes each
  *                   (1K: 64 blocks, sectors of 4; 4K: then sectors of 16 from block 128); each
@@ -36,6 +37,7 @@
  */
 #include "device.h"
 #include <pthread.h>
+#include <stdio.h>
 #include <stdint.h>
 #include <string.h>
 #include <unistd.h>
@@ -103,12 +105,36 @@ static connection *conn_of(DWORD card)
     return card > CARD_BASE && card <= CARD_BASE + CONNECTIONS && conns[card - CARD_BASE - 1].used ? &conns[card - CARD_BASE - 1] : NULL;
 }
 
+/* The names in `reader`, one a line, as a multi-string (each name and a zero, then a zero) into
+   list[1100]; its size, 1 when there is none. last[256] gets the last name, the reader that
+   holds the card. */
+static int reader_names(char *list, char *last)
+{
+    char text[1024], *rest = NULL;
+    int n = dev_read("reader", (unsigned char *)text, sizeof text - 1), size = 0;
+    text[n < 0 ? 0 : n] = *last = 0;
+    for (char *line = strtok_r(text, "\r\n", &rest); line; line = strtok_r(NULL, "\r\n", &rest)) {
+        snprintf(last, 256, "%s", line);
+        size += sprintf(list + size, "%s", last) + 1;
+    }
+    list[size] = 0;
+    return size + 1;
+}
+
+/* The name of the reader that holds the card into name[256]; its length, or less when none. */
+static int card_reader(char *name)
+{
+    char list[1100];
+    reader_names(list, name);
+    return (int)strlen(name);
+}
+
 /* The reader's state for a reader name, with the card's ATR. */
 static DWORD reader_state(const char *name, unsigned char *atr, DWORD *atr_len)
 {
     char reader[256];
     *atr_len = 0;
-    if (!name || dev_text("reader", reader, sizeof reader) <= 0 || strcmp(reader, name) != 0)
+    if (!name || card_reader(reader) <= 0 || strcmp(reader, name) != 0)
         return STATE_UNKNOWN;
     int n = dev_hex("atr", atr, 36);
     if (n < 0)
@@ -146,13 +172,13 @@ LONG SCardReleaseContext(DWORD context)
     return ok ? 0 : (LONG)SCARD_E_INVALID_HANDLE;
 }
 
-/* The one reader as a multi-string: name, zero, zero. A null buffer asks for the size. */
+/* The readers as a multi-string: names, zeros, zero. A null buffer asks for the size. */
 LONG SCardListReadersA(DWORD context, const char *groups, char *readers, DWORD *length)
 {
-    char name[256];
+    char name[1100], last[256];
     LONG result = 0;
     pthread_mutex_lock(&lock);
-    int n = dev_text("reader", name, sizeof name);
+    int n = reader_names(name, last) - 2;
     if (context && !context_ok(context))
         result = SCARD_E_INVALID_HANDLE;
     else if (n <= 0)
@@ -467,7 +493,7 @@ LONG SCardTransmit(DWORD card, const SCARD_IO_REQUEST *send_pci, const unsigned 
         result = SCARD_E_INVALID_HANDLE;
     else if (command_len < 4 || !reply || !reply_len)
         result = SCARD_E_INVALID_PARAMETER;
-    else if (dev_text("reader", reader, sizeof reader) <= 0 || !(reader_state(reader, atr, &atr_len) & STATE_PRESENT))
+    else if (card_reader(reader) <= 0 || !(reader_state(reader, atr, &atr_len) & STATE_PRESENT))
         result = SCARD_W_REMOVED_CARD;
     else {
         int n = answer(c, command, (int)command_len, out);
@@ -493,7 +519,7 @@ LONG SCardGetAttrib(DWORD card, DWORD attribute, unsigned char *value, DWORD *le
         result = SCARD_E_INVALID_HANDLE;
     else if (attribute != SCARD_ATTR_ATR_STRING)
         result = SCARD_E_UNSUPPORTED_FEATURE;
-    else if (dev_text("reader", reader, sizeof reader) <= 0 || !(reader_state(reader, atr, &atr_len) & STATE_PRESENT))
+    else if (card_reader(reader) <= 0 || !(reader_state(reader, atr, &atr_len) & STATE_PRESENT))
         result = SCARD_W_REMOVED_CARD;
     else if (value && *length < atr_len)
         result = SCARD_E_INSUFFICIENT_BUFFER;

@@ -21,7 +21,13 @@ namespace Prirovio.CardManager.Utility.Models
         public string signature { get; set; }
         public string cardType { get; set; }
         public string buffer { get; set; }
+        public string buffer2 { get; set; }
+        public string buffer3 { get; set; }
+        public string buffer4 { get; set; }
+        public string meterType { get; set; }
+        public string shapeType { get; set; }
+        public string companyCode { get; set; }
         public string vendorId { get; set; }
-        public Dictionary<string, string>[] emg1107BufferList { get; set; }
+        public Dictionary<string, string> emg1107BufferList { get; set; }
     }
 }

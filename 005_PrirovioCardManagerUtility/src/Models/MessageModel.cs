@@ -11,6 +11,7 @@ namespace Prirovio.CardManager.Utility.Models
         public int? method { get; set; }
         public int? readertype { get; set; }
         public string comPort { get; set; }
+        public string meterProvider { get; set; }
         public CardBuffer cardBuffer { get; set; }
         public Verification verification { get; set; }
     }
