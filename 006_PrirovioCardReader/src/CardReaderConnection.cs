@@ -226,12 +226,15 @@ namespace Prirovio.CardReader
             _logger.Info("Execute operation");
             var response = Execute(cardManager, message, ref serverLock);
             dynamic jsonResponse = JsonConvert.DeserializeObject(response);
+            // Card replies give their outcome as result, success or isSucceed and the card's bytes
+            // under values; the service's own replies use RESULT and DATA.
+            bool succeeded = (bool?)(jsonResponse.RESULT ?? jsonResponse.result ?? jsonResponse.success ?? jsonResponse.isSucceed) == true;
             bool internalFailureInCardPart = false;
             try
             {
-                if (jsonResponse.RESULT == true && jsonResponse.DATA != null)
+                if (succeeded && (jsonResponse.DATA ?? jsonResponse.values) != null)
                 {
-                    var data = jsonResponse.DATA;
+                    var data = jsonResponse.DATA ?? jsonResponse.values;
                     string jsonData = JsonConvert.SerializeObject(data);
                     var listData = JsonConvert.DeserializeObject<List<KeyValuePair<string, byte[]>>>(jsonData);
                     internalFailureInCardPart = listData.First(x => x.Key.Contains("CardBuffer") == true || x.Key.Contains("cardBuffer") == true).Value == null;
@@ -241,7 +244,7 @@ namespace Prirovio.CardReader
             {
                 serverLock = false;
             }
-            if (jsonResponse.RESULT != true || internalFailureInCardPart)
+            if (!succeeded || internalFailureInCardPart)
             {
                 serverLock = false;
                 _logger.Info("ResetCardReader before ReExecute");
