@@ -26,8 +26,7 @@ namespace Prirovio.CardManager.Utility
             }
             catch (Exception ex)
             {
-                FireErrorOccured("Error while reading meter with optical probe: " + ex.Message);
-                return JsonConvert.SerializeObject(new { success = false, messageBoard = "", utilityVersion = Version, error = CardManagementErrors.General_Error.ToString(), data = GetApduErrorCodeFromException(ex) });
+                return OpticalFailure("reading", ex);
             }
         }
 
@@ -68,9 +67,17 @@ namespace Prirovio.CardManager.Utility
             }
             catch (Exception ex)
             {
-                FireErrorOccured("Error while writing meter with optical probe: " + ex.Message);
-                return JsonConvert.SerializeObject(new { success = false, messageBoard = "", utilityVersion = Version, error = CardManagementErrors.General_Error.ToString(), data = GetApduErrorCodeFromException(ex) });
+                return OpticalFailure("writing", ex);
             }
+        }
+
+        /// <summary>
+        /// The failure reply of the optical jobs, as ListComPorts gives it.
+        /// </summary>
+        private string OpticalFailure(string job, Exception ex)
+        {
+            FireErrorOccured($"Error while {job} meter with optical probe: " + ex.Message);
+            return JsonConvert.SerializeObject(new { success = false, messageBoard = "", utilityVersion = Version, error = CardManagementErrors.General_Error.ToString(), data = GetApduErrorCodeFromException(ex) });
         }
     }
 }
