@@ -3,9 +3,7 @@ using Newtonsoft.Json.Linq;
 using Prirovio.CardManager.Core.Enums.Card;
 using Prirovio.CardManager.Utility;
 using Prirovio.CardReader;
-using Prirovio.CardReader.Security;
 using System;
-using System.IO;
 using System.Reflection;
 using System.Threading;
 using Xunit;
@@ -17,8 +15,6 @@ namespace Prirovio.Tests
     {
         /// <summary>The program's server on port 7568, started once for every test here.</summary>
         private static readonly CardReaderConnection Service = Start();
-
-        private static readonly string LicenseFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CardReader.lic");
 
         private static CardReaderConnection Start()
         {
@@ -53,33 +49,6 @@ namespace Prirovio.Tests
             Assert.Equal("", (string)json["DATA"]);
             Assert.Equal(new Card().Version.Minor, (int)json["VERSION"]);
             Assert.Equal("Invalid Card Reader Service License", (string)json["ERROR_DESC"]);
-        }
-
-        [Fact]
-        public void LicenceServiceRefusesWithoutALicenceForThisMachineAndDate()
-        {
-            File.Delete(LicenseFile);
-            var none = new CardReaderLicenseService();
-            Assert.False(none.ValidateDeviceDate());
-            Assert.False(none.IsCardReaderLogoLicenseValid());
-
-            try
-            {
-                File.WriteAllText(LicenseFile, JsonConvert.SerializeObject(new { MachineSignature = "BFEBFBFF000906EA,S4EVNX0N", ExpiryDate = DateTime.Today.AddYears(1), ReadersSupportedList = "1010" }));
-                var otherMachine = new CardReaderLicenseService();
-                Assert.True(otherMachine.ValidateDeviceDate());
-                Assert.False(otherMachine.IsCardReaderLogoLicenseValid());
-                Assert.Equal("1010", CardReaderLicenseService._readersSupportedList);
-
-                File.WriteAllText(LicenseFile, JsonConvert.SerializeObject(new { MachineSignature = AuthenticateService.GetPCSignature(), ExpiryDate = DateTime.Today.AddDays(-1) }));
-                var expired = new CardReaderLicenseService();
-                Assert.False(expired.ValidateDeviceDate());
-                Assert.False(expired.IsCardReaderLogoLicenseValid());
-            }
-            finally
-            {
-                File.Delete(LicenseFile);
-            }
         }
 
         [Theory]

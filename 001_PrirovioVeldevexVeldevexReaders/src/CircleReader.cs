@@ -488,8 +488,8 @@ namespace Prirovio.Veldevex.VeldevexReaders
         }
 
         /// <summary>
-        /// Writes Data in one frame. The length byte is data length + 3 for the 33 command byte and
-        /// two address bytes, so "AABB" gives 05.
+        /// Writes Data in frames of at most 252 data bytes. A frame's length byte is data length + 3
+        /// for the 33 command byte and two address bytes, so "AABB" gives 05.
         /// </summary>
         public override int DoWriteCard(short StartingAddress, string Data)
         {

@@ -1,7 +1,6 @@
 // Stand-in for Fleck (not served by the NuGet registry here): the WebSocket server members the
 // service calls, over WebSocketSharp-netstandard's server.
 using System;
-using System.Threading.Tasks;
 using WebSocketSharp;
 using WebSocketSharp.Server;
 
@@ -13,11 +12,11 @@ namespace Fleck
         Action OnOpen { get; set; }
         Action OnClose { get; set; }
         Action<string> OnMessage { get; set; }
-        Task Send(string message);
+        void Send(string message);
     }
 
     /// <summary>Listens at a ws:// location; Start hands every new connection to config.</summary>
-    public class WebSocketServer : IDisposable
+    public class WebSocketServer
     {
         private readonly WebSocketSharp.Server.WebSocketServer server;
 
@@ -32,11 +31,6 @@ namespace Fleck
             server.Start();
         }
 
-        public void Dispose()
-        {
-            server.Stop();
-        }
-
         private class Connection : WebSocketBehavior, IWebSocketConnection
         {
             private Action open = () => { }, close = () => { };
@@ -46,11 +40,7 @@ namespace Fleck
             Action IWebSocketConnection.OnClose { get => close; set => close = value; }
             Action<string> IWebSocketConnection.OnMessage { get => message; set => message = value; }
 
-            Task IWebSocketConnection.Send(string text)
-            {
-                Send(text);
-                return Task.FromResult(0);
-            }
+            void IWebSocketConnection.Send(string text) => Send(text);
 
             protected override void OnOpen() => open();
 
