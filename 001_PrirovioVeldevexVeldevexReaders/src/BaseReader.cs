@@ -783,8 +783,8 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// <summary>
         /// Loops over indices 0 to 39. For each index it loads the key, then sends a write built
         /// from that index. Indices below 32 use the shorter payload, and 32 and above use the
-        /// longer one. An index whose key load fails is skipped. The result reflects the status of
-        /// the last command sent.
+        /// longer one. An index whose key load fails is skipped. A write that fails ends the loop
+        /// with false; otherwise the result reflects the status of the last command sent.
         /// </summary>
         protected bool WriteAll()
         {
@@ -832,7 +832,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
                             }
                             num = Convert.ToUInt32(TTools.HexStringToByteArray(text, array));
                             num5 = tReaderObject.SCTransmit(array, array2, num, ref num2);
-                            bool flag4 = num5 != 0u & array2[0] == 144 & array2[1] == 0;
+                            bool flag4 = num5 != 0u | array2[0] != 144 | array2[1] != 0;
                             if (flag4)
                             {
                                 result = false;
@@ -931,7 +931,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
                                 text = "FF B1 00 " + string.Format("{0:X2} ", i) + " 00";
                                 num = Convert.ToUInt32(TTools.HexStringToByteArray(text, array));
                                 num9 = tReaderObject.SCTransmit(array, array2, num, ref num2);
-                                bool flag6 = num9 == 0u & array2[0] == 144 & array2[1] == 0;
+                                bool flag6 = num9 == 0u && num2 >= 2u && array2[num2 - 2u] == 144 && array2[num2 - 1u] == 0;
                                 if (flag6)
                                 {
                                     int num10 = 0;
