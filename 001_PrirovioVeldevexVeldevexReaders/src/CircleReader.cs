@@ -102,14 +102,14 @@ namespace Prirovio.Veldevex.VeldevexReaders
                         {
                             if (!(mSA < 32))
                             {
-                                if (!(Response[256] == 0x90) & Response[257] != 0x00)
+                                if (!(Response[16] == 0x90 & Response[17] == 0x00))
                                 {
                                     return null;
                                 }
                             }
                             else
                             {
-                                if (!(Response[64] == 0x90) & Response[65] != 0x00)
+                                if (!(Response[16] == 0x90 & Response[17] == 0x00))
                                 {
                                     return null;
                                 }
@@ -362,11 +362,11 @@ namespace Prirovio.Veldevex.VeldevexReaders
                     {
                         return false;
                     }
+                    return true;
                 }
 
-                // When the key load fails, this reports true only if the transmit itself returned
-                // 0.
-                return (ret == 0) ? true : false;
+                // When the key load fails, this reports false.
+                return false;
             }
             finally
             {
@@ -447,7 +447,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 receivedLength = (int)lRespLen;
                 Array.Copy(Response, resultBuffer, resultBuffer.Length);
                 objLog.WriteToFile("OutPut : " + BitConverter.ToString(resultBuffer));
-                ret = true;
+                ret = (r == 0);
             }
             finally
             {
@@ -462,7 +462,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// </summary>
         public override string DoReadCard(short startIndex, int length)
         {
-            long endByte = (startIndex < length ? length : startIndex + 1);
+            long endByte = startIndex + length;
             bool bRet;
             string strHex = "";
             int nLength = (length < 64 ? length : 64);
@@ -507,11 +507,11 @@ namespace Prirovio.Veldevex.VeldevexReaders
             bool bRet;
             string strHex = "";
             int precvLength = 0;
-            bRecvBuffer = new byte[(EndByte - 1) + 1];
+            bRecvBuffer = new byte[(EndByte < 2 ? 2 : EndByte)];
             string programString = "FF AB 01 01 " + (EndByte + 3).ToString("X2") + " 33 " + bAdrInBytes[1].ToString("X2") + " " + bAdrInBytes[0].ToString("X2") + " ";
             programString = AppendByteArrayToHexString(programString, bSendBuffer);
             bRet = ExecuteCommandDirect(programString, bRecvBuffer, 1, ref precvLength);
-            if (!bRet)
+            if (!bRet || bRecvBuffer[0] != 0x90 || bRecvBuffer[1] != 0xFF)
                 return 1;
             return 0;
         }
