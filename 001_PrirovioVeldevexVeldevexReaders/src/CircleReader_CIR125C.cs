@@ -109,18 +109,18 @@ namespace Prirovio.Veldevex.VeldevexReaders
                         ret = Reader.SCTransmit(Command, Response, lFEREF, ref lRespLen);
                         if ((ret == 0))
                         {
-                            // Large sectors and small sectors check the status at different
-                            // response offsets.
+                            // A 16-byte read returns the data followed by the status word, so the
+                            // status sits at offsets 16 and 17 for every sector size.
                             if (!(mSA < 32))
                             {
-                                if (!(Response[256] == 0x90) & Response[257] != 0x00)
+                                if (!(Response[16] == 0x90 & Response[17] == 0x00))
                                 {
                                     return null;
                                 }
                             }
                             else
                             {
-                                if (!(Response[64] == 0x90) & Response[65] != 0x00)
+                                if (!(Response[16] == 0x90 & Response[17] == 0x00))
                                 {
                                     return null;
                                 }
@@ -380,9 +380,8 @@ namespace Prirovio.Veldevex.VeldevexReaders
                     }
                 }
 
-                // If the key load is rejected, this returns true only when the transmit itself
-                // returned 0.
-                return (ret == 0) ? true : false;
+                // If the key load is rejected, this returns false.
+                return ((ret == 0) & (Response[0] == 0x90) & (Response[1] == 0x00)) ? true : false;
             }
             finally
             {
@@ -465,7 +464,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 // The copy is bounded by resultBuffer.Length, not by receivedLength. A buffer
                 // longer than 0x10E throws.
                 Array.Copy(Response, resultBuffer, resultBuffer.Length);
-                ret = true;
+                ret = (r == 0);
             }
             finally
             {
@@ -475,12 +474,12 @@ namespace Prirovio.Veldevex.VeldevexReaders
         }
 
         /// <summary>
-        /// Reads memory-card bytes in chunks of at most 64 and joins their hex. When startIndex is
-        /// not below length, endByte is startIndex + 1 and the loop runs once.
+        /// Reads memory-card bytes in chunks of at most 64 and joins their hex. endByte is
+        /// startIndex + length.
         /// </summary>
         public override string DoReadCard(short startIndex, int length)
         {
-            long endByte = (startIndex < length ? length : startIndex + 1);
+            long endByte = startIndex + length;
             bool bRet;
             string strHex = "";
             int nLength = (length < 64 ? length : 64);
@@ -522,12 +521,12 @@ namespace Prirovio.Veldevex.VeldevexReaders
             bool bRet;
             string strHex = "";
             int precvLength = 0;
-            // The receive buffer is as long as the data written.
-            bRecvBuffer = new byte[(EndByte - 1) + 1];
+            // The receive buffer is as long as the data written, and at least the 2 status bytes.
+            bRecvBuffer = new byte[(EndByte < 2 ? 2 : EndByte)];
             string programString = "FF D0 " + bAdrInBytes[1].ToString("X2") + " " + bAdrInBytes[0].ToString("X2") + " " + EndByte.ToString("X2") + " ";
             programString = AppendByteArrayToHexString(programString, bSendBuffer);
             bRet = ExecuteCommandDirect(programString, bRecvBuffer, 1, ref precvLength);
-            if (!bRet)
+            if (!bRet || bRecvBuffer[0] != 0x90 || bRecvBuffer[1] != 0x00)
                 return 1;
             return 0;
         }
