@@ -100,10 +100,11 @@ namespace Prirovio.Veldevex.VeldevexReaders
 
                     for (int i = 0; i <= intNoOfBlocks; i++)   // 4 Blocks in each section
                     {
-                        // Block address is sector × 4 + i, so sector 5 reads blocks 20, 21 and 22.
-                        // For sector 64 and above the value exceeds 255, and Convert.ToByte throws
+                        // Block address is sector × 4 + i below sector 32 and 128 + (sector - 32) × 16 + i
+                        // from sector 32 on, so sector 5 reads blocks 20, 21 and 22.
+                        // For sector 40 and above the value exceeds 255, and Convert.ToByte throws
                         // OverflowException.
-                        BlockData = ReadBlock((byte)SectionNumber, Convert.ToByte(SectionNumber * 4 + i));
+                        BlockData = ReadBlock((byte)SectionNumber, Convert.ToByte((iSelector < 32 ? iSelector * 4 : 128 + (iSelector - 32) * 16) + i));
 
                         // Add throws on a duplicate key. The keys "0".."14" never collide with the
                         // three key entries above.
@@ -313,12 +314,12 @@ namespace Prirovio.Veldevex.VeldevexReaders
                     commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
                     read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
-                    if (read_only != 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                    if (read_only != 0 || ReceivedByteArray[0] != 0x90 || ReceivedByteArray[1] != 0x00)
                         return false;
                 }
 
-                // The result depends only on the transmit return code of the last command sent,
-                // not on its status word.
+                // After a write the status word has been checked above; otherwise the result
+                // depends only on the transmit return code of the key load.
                 if (read_only == 0) return true;
                 else return false;
             }
