@@ -179,7 +179,8 @@ namespace Prirovio.CardManager.CardReaders.Receiver
             }
 
             // The result is the whole 12-byte buffer in hex (24 characters), including the
-            // trailing status bytes and any unused zeros. The device is not closed on this path.
+            // trailing status bytes and any unused zeros. The device is closed before returning.
+            dc_exit(st);
             return ToHexString(buffer2);
             #endregion
         }
@@ -233,6 +234,7 @@ namespace Prirovio.CardManager.CardReaders.Receiver
 
                 long snr_dec = 0;
                 uint st1 = dc_card(st, 0, ref snr_dec);
+                dc_exit(st);
                 return snr_dec;
             }
             catch (Exception ex)
