@@ -317,14 +317,15 @@ namespace Prirovio.CardManager.CardReaders.Receiver
             }
             // All 12 bytes of recvBuff are converted, so the string is 24 characters and includes
             // any trailing status bytes.
+            BaseReader.dc_exit(deviceHandle);
             return ToHexString(recvBuff);
         }
 
         public long GetCardSNV5V8()
         {
+            int deviceHandle = -1;
             try
             {
-                int deviceHandle;
                 char[] hexNumbersArray = new char[128];
                 byte maxRL = 0;
 
@@ -360,10 +361,16 @@ namespace Prirovio.CardManager.CardReaders.Receiver
                 }
                 var seralNo = new Int64();
                uint retValue = BaseReader.dc_card(deviceHandle, 0, ref seralNo);
+               BaseReader.dc_exit(deviceHandle);
+               deviceHandle = -1;
                return seralNo;
             }
             catch (Exception ex)
             {
+                if (deviceHandle >= 0)
+                {
+                    BaseReader.dc_exit(deviceHandle);
+                }
                 return 0;
             }
 
@@ -516,8 +523,7 @@ namespace Prirovio.CardManager.CardReaders.Receiver
         /// <summary>
         /// Lays out the card image as bytes 0-63 at offset 0, then bytes 80 onward, and writes
         /// bytes 64-79 last at offset 64. The hex string has two characters per byte, so 128
-        /// characters are 64 bytes. Only the status of that final 16-byte write decides the return
-        /// value.
+        /// characters are 64 bytes. Any failed write makes the return value false.
         /// </summary>
         public bool WriteToCardV5V8(byte[] AllBytes)
         {
@@ -540,7 +546,7 @@ namespace Prirovio.CardManager.CardReaders.Receiver
                     {
                         ecBuffer = data.Substring(128, 32);
                         result = Write("0", "64", data.Substring(0, 128));
-                        result = Write("80", (data.Length / 2 - 80).ToString(), data.Substring(160));
+                        result |= Write("80", (data.Length / 2 - 80).ToString(), data.Substring(160));
 
                     }
                     else
@@ -560,13 +566,13 @@ namespace Prirovio.CardManager.CardReaders.Receiver
                         if (i == 0)
                         {
                             ecBuffer = block.Substring(128, 32);
-                            result = Write("0", "64", block.Substring(0, 128));
-                            result = Write("80", (block.Length / 2 - 80).ToString(), block.Substring(160));
+                            result |= Write("0", "64", block.Substring(0, 128));
+                            result |= Write("80", (block.Length / 2 - 80).ToString(), block.Substring(160));
 
                         }
                         else
                         {
-                            result = Write((i / 2).ToString(), (block.Length / 2).ToString(), block);
+                            result |= Write((i / 2).ToString(), (block.Length / 2).ToString(), block);
 
                         }
                     }
@@ -574,7 +580,7 @@ namespace Prirovio.CardManager.CardReaders.Receiver
 
                 if ((ecBuffer != null) && (ecBuffer.Length == 32))
                 {
-                    result = Write("64", "16", ecBuffer);
+                    result |= Write("64", "16", ecBuffer);
                 }
                 else
                 {
