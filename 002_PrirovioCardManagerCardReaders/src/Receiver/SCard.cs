@@ -51,7 +51,7 @@ namespace Prirovio.CardManager.CardReaders.Receiver
         public static extern int SCardEstablishContext(int dwScope, int pvReserved1, int pvReserved2, ref int phContext);
 
         [DllImport("winscard.dll")]
-        private static extern int SCardReleaseContext(int hContext);
+        public static extern int SCardReleaseContext(int hContext);
 
         [DllImport("winscard.dll", EntryPoint = "SCardListReadersA", CharSet = CharSet.Ansi)]
         private static extern int SCardListReaders(int hContext, string mszGroups, byte[] mszReaders, ref int pcchReaders);

@@ -172,6 +172,12 @@ namespace Prirovio.CardManager.CardReaders.Receiver.OmniKeySmartReader
                 address_par_2 = 0;
                 ret_addr = 0;
 
+                if (hContext != 0)
+                {
+                    SCard.SCardReleaseContext(hContext);
+                    hContext = 0;
+                }
+
                 int rVar = SCard.SCardEstablishContext(
                      address_par_1,
                      address_par_2,
