@@ -206,9 +206,9 @@ namespace Prirovio.CardManager.CardReaders.Receiver.SmartReaders
                     // this is 992 bytes.
                     var data = dataBuffer.Skip(27).Take(dataBuffer.Length - 32).ToArray();
                     var address = 27; var maxBlock = 255;
-                    // Starts at data.Length - 1. For 992 bytes: 991 - 3 × 255 = 226 bytes go into
+                    // Starts at data.Length. For 992 bytes: 992 - 3 × 255 = 227 bytes go into
                     // the fourth chunk.
-                    var remainData = data.Length - 1;
+                    var remainData = data.Length;
                     for (int i = 0; i < 4; i++)
                     {
                         if (i < 3)
