@@ -211,8 +211,8 @@ namespace Prirovio.CardManager.CardReaders.Receiver.SmartReaders
                     // 992 bytes.
                     var data = dataBuffer.Skip(27).Take(dataBuffer.Length - 32).ToArray();
                     var address = 27; var maxBlock = 255;
-                    // For 992 bytes, the last chunk is 991 - 765 = 226 bytes.
-                    var remainData = data.Length - 1;
+                    // For 992 bytes, the last chunk is 992 - 765 = 227 bytes.
+                    var remainData = data.Length;
                     for (int i = 0; i < 4; i++)
                     {
                         if (i < 3)
