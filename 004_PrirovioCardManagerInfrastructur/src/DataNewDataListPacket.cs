@@ -619,10 +619,10 @@ namespace Prirovio.CardManager.Infrastructure
                 _MTR_ENABLE_LMT_FETUR = ((meteringFeatures & (int)(Math.Pow(2, 6))) == 0 ? 0 : 1) == 1;
                 _MTR_PH_SEQ_TMPR = ((meteringFeatures & (int)(Math.Pow(2, 7))) == 0 ? 0 : 1) == 1;
                 _MTR_DRV_CODE_FETUR = (byte)((meteringFeatures & (int)(Math.Pow(2, 8) + Math.Pow(2, 9) + Math.Pow(2, 10) + Math.Pow(2, 11))) >> 8);
-                // Bits 12 and 13 are collapsed into a single 0 or 1 here, not the two-bit value,
-                // so a word with both bits set still gives 1. The model constructor, by contrast,
-                // stores 2 or 3 directly.
-                _MTR_NUM_OF_CH = (byte)((meteringFeatures & (int)(Math.Pow(2, 12) + Math.Pow(2, 13))) == 0 ? 0 : 1);
+                // Bits 12 and 13 are masked and shifted down by 12 to give the two-bit value,
+                // so a word with both bits set gives 3. The model constructor stores 2 or 3
+                // directly.
+                _MTR_NUM_OF_CH = (byte)((meteringFeatures & (int)(Math.Pow(2, 12) + Math.Pow(2, 13))) >> 12);
                 _MTR_INDIRECT = ((meteringFeatures & (int)(Math.Pow(2, 14))) == 0 ? 0 : 1) == 1;
                 // Only a non-ABU meter with bit 14 set becomes NDML. An ABU meter keeps ABU
                 // regardless of that bit.
@@ -674,8 +674,8 @@ namespace Prirovio.CardManager.Infrastructure
                 _CTRL_ALRM_ICON = ((controlFeatures & (int)(Math.Pow(2, 16))) == 0 ? 0 : 1) == 1;
                 _CTRL_RTC = ((controlFeatures & (int)(Math.Pow(2, 17))) == 0 ? 0 : 1) == 1;
                 _CTRL_MGNT_SENSOR = ((controlFeatures & (int)(Math.Pow(2, 18))) == 0 ? 0 : 1) == 1;
-                // Bit 20 is never decoded, so CTRL_ENCLOSURE_COVER_OPEN keeps its initial false.
                 _CTRL_GPRS_MODULE_CVR_SW = ((controlFeatures & (int)(Math.Pow(2, 19))) == 0 ? 0 : 1) == 1;
+                _CTRL_ENCLOSURE_COVER_OPEN = ((controlFeatures & (int)(Math.Pow(2, 20))) == 0 ? 0 : 1) == 1;
 
                 ushort displayFeatures = (ushort)GeneralUtility.ReadFromByteArray(PacketArray, DisplayFeaturesIndex, DisplayFeaturesLength, EndianTypes.BigEndian);
                 screenOrder = (byte)((displayFeatures & (int)(Math.Pow(2, 0))) == 0 ? 0 : 1);
@@ -756,7 +756,7 @@ namespace Prirovio.CardManager.Infrastructure
                 _MTR_ENABLE_LMT_FETUR = ((meteringFeatures & (int)(Math.Pow(2, 6))) == 0 ? 0 : 1) == 1;
                 _MTR_PH_SEQ_TMPR = ((meteringFeatures & (int)(Math.Pow(2, 7))) == 0 ? 0 : 1) == 1;
                 _MTR_DRV_CODE_FETUR = (byte)((meteringFeatures & (int)(Math.Pow(2, 8) + Math.Pow(2, 9) + Math.Pow(2, 10) + Math.Pow(2, 11))) >> 8);
-                _MTR_NUM_OF_CH = (byte)((meteringFeatures & (int)(Math.Pow(2, 12) + Math.Pow(2, 13))) == 0 ? 0 : 1);
+                _MTR_NUM_OF_CH = (byte)((meteringFeatures & (int)(Math.Pow(2, 12) + Math.Pow(2, 13))) >> 12);
                 _MTR_INDIRECT = ((meteringFeatures & (int)(Math.Pow(2, 14))) == 0 ? 0 : 1) == 1;
 
                 if (!string.IsNullOrEmpty(firmwareVersion))
@@ -799,6 +799,7 @@ namespace Prirovio.CardManager.Infrastructure
                 _CTRL_RTC = ((controlFeatures & (int)(Math.Pow(2, 17))) == 0 ? 0 : 1) == 1;
                 _CTRL_MGNT_SENSOR = ((controlFeatures & (int)(Math.Pow(2, 18))) == 0 ? 0 : 1) == 1;
                 _CTRL_GPRS_MODULE_CVR_SW = ((controlFeatures & (int)(Math.Pow(2, 19))) == 0 ? 0 : 1) == 1;
+                _CTRL_ENCLOSURE_COVER_OPEN = ((controlFeatures & (int)(Math.Pow(2, 20))) == 0 ? 0 : 1) == 1;
 
                 ushort displayFeatures = (ushort)GeneralUtility.ReadFromByteArray(PacketArray, DisplayFeaturesIndex, DisplayFeaturesLength, EndianTypes.BigEndian);
                 screenOrder = (byte)((displayFeatures & (int)(Math.Pow(2, 0))) == 0 ? 0 : 1);
