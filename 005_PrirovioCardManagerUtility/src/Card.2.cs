@@ -243,9 +243,9 @@ namespace Prirovio.CardManager.Utility
                         catch (Exception e)
                         {
                             // Exceptions in the DCR writes are logged and not rethrown. Execution
-                            // continues to disconnect, with cardWritingSucceeded holding whatever
-                            // was last assigned.
+                            // continues to disconnect, with the write reported as failed.
                             FireActionOccured("Exception write buffer DCRF:" + e.Message);
+                            cardWritingSucceeded = false;
                         }
                 }
                 else
@@ -253,8 +253,9 @@ namespace Prirovio.CardManager.Utility
                     string buffers = JsonConvert.SerializeObject(obj.cardBuffer.emg1107BufferList);
                     Dictionary<string, string> bDict = JsonConvert.DeserializeObject<Dictionary<string, string>>(buffers);
 
-                    // Every dictionary entry is written in enumeration order, and only the last
-                    // write's result is kept.
+                    // Every dictionary entry is written in enumeration order, and any failed
+                    // write marks the whole operation as failed.
+                    bool anyWriteFailed = false;
                     foreach (var p in bDict)
                     {
 
@@ -272,7 +273,9 @@ namespace Prirovio.CardManager.Utility
                         }
 
                         FireActionOccured("Writing on Card");
-                        cardWritingSucceeded = CardReader.Write(bufferArr);
+                        bool writeOk = CardReader.Write(bufferArr);
+                        anyWriteFailed |= !writeOk;
+                        cardWritingSucceeded = !anyWriteFailed;
 
                         Console.WriteLine(CardReader.GetApduLog());
                     }
