@@ -126,10 +126,17 @@ namespace Prirovio.CardManager.Utility
             {
                 // Any failure, including during Connect or while reading the dynamic obj,
                 // disconnects and then resets the shared instance so the next call starts from a
-                // fresh reader. CardReader is not null-checked here, unlike in ResetCardReader.
+                // fresh reader. CardReader is null-checked here, as in ResetCardReader.
                 FireErrorOccured("Error while writing card: " + ex.Message);
                 FireActionOccured("Disconnect Card Reader");
-                CardReader.Disconnect();
+                try
+                {
+                    CardReader?.Disconnect();
+                }
+                catch (Exception)
+                {
+                    FireActionOccured("Failed to disconnect reader");
+                }
                 FireActionOccured("Card Reader Disconnected");
 
                 CardReaderInstance.Reset();
