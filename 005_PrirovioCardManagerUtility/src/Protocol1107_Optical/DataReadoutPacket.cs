@@ -32,9 +32,11 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
             foreach (string block in dataSplitted)
             {
                 // For "code(value*unit)" the split gives code, value, unit and a trailing empty
-                // string. A line with no '(' gives only one piece, so reading index 1 throws
-                // IndexOutOfRangeException.
+                // string. A line with no '(' gives only one piece and is skipped, as is any
+                // line that gives fewer than three pieces.
                 string[] blockSplitted = block.Split(new char[] { '(', '*', ')' });
+                if (blockSplitted.Length < 3)
+                    continue;
 
                 // Despite the name, dateStr holds the part before '(', which is stored in the
                 // ObisCode column.
