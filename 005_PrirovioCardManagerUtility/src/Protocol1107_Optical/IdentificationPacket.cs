@@ -45,8 +45,9 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
             if (Packet[3] != (byte)'E')
                 return -1;
 
-            // A non-digit at byte 4 throws here instead of returning -1.
-            if (!Enum.IsDefined(typeof(BaudRates), int.Parse(((char)Packet[4]).ToString())))
+            // A non-digit at byte 4 returns -1 here.
+            int baudDigit;
+            if (!int.TryParse(((char)Packet[4]).ToString(), out baudDigit) || !Enum.IsDefined(typeof(BaudRates), baudDigit))
                 return -1;
 
             if (Packet[Packet.Length - 2] != (byte)'\r')
