@@ -84,18 +84,22 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
             // exchanges that use 8N1.
             InitializeConnection(Modes.ReadOnly, Parity.Even);
 
-            byte[] buffer = ReadDataPacket();
+            try
+            {
+                byte[] buffer = ReadDataPacket();
 
-            if (DataReadoutPacket.CheckDataReadoutPacket(buffer) == false)
-                throw new Exception("Invalid readout packet format");
+                if (DataReadoutPacket.CheckDataReadoutPacket(buffer) == false)
+                    throw new Exception("Invalid readout packet format");
 
-            DataReadoutPacket d = new DataReadoutPacket(buffer);
+                DataReadoutPacket d = new DataReadoutPacket(buffer);
 
-            // The port is closed only on success; a bad packet leaves it open until the next call
-            // reopens it through InitializeSerialPort.
-            serialPort.Close();
-
-            return d;
+                return d;
+            }
+            finally
+            {
+                // The port is closed on success and on a bad or timed-out packet.
+                serialPort.Close();
+            }
         }
 
         public long GetMeterNo()
