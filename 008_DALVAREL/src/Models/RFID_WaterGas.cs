@@ -53,19 +53,15 @@ namespace DALVAREL.Models
         /// <summary>
         /// Loads the raw buffer stored under the "CardBuffer" key into virtualCard. Every Read*
         /// method depends on this having run first. A missing key makes First() throw, and the
-        /// empty catch swallows it, so the previous card state stays in place.
+        /// exception is passed on to the caller.
         /// </summary>
         public void PrepareVirtualCard(List<KeyValuePair<string, byte[]>> bufferData, bool lastestReadingMeter = false)
         {
-            try
-            {
-                var cardBuffer = bufferData.Where(kvp => kvp.Key == "CardBuffer").First().Value;
-                // The first argument is the hex-text length: two characters per byte, so a
-                // 1024-byte buffer gives 2048.
-                var readParams = new PaymentIntegrator(cardBuffer.Length * 2, DALVAREL.Common.CommonOperations.GetTotalBufferSector(cardBuffer.Length), cardBuffer.Length, false, false);
-                var result = virtualCard.GetVirtualCardFromToken(readParams, Bravovio1107Utility.ToHexString(cardBuffer), lastestReadingMeter);
-            }
-            catch (Exception) { }
+            var cardBuffer = bufferData.Where(kvp => kvp.Key == "CardBuffer").First().Value;
+            // The first argument is the hex-text length: two characters per byte, so a
+            // 1024-byte buffer gives 2048.
+            var readParams = new PaymentIntegrator(cardBuffer.Length * 2, DALVAREL.Common.CommonOperations.GetTotalBufferSector(cardBuffer.Length), cardBuffer.Length, false, false);
+            var result = virtualCard.GetVirtualCardFromToken(readParams, Bravovio1107Utility.ToHexString(cardBuffer), lastestReadingMeter);
         }
 
         public DALVAREL.Models.CardID ReadCardInfo()
@@ -483,10 +479,14 @@ namespace DALVAREL.Models
                 }
                 _priceSched.monthFeesOptions = Convert.ToByte(newStrmonthFeesOptions, 2);
                 // The date bytes are day at 6, month at 8 and year at 10, counted from 2000. An
-                // invalid day or month throws and ends the whole schedule parse, so the fields
-                // after this point stay zero.
-                _priceSched.appDate = DateTime.Parse(new DateTime(Bravovio1107Utility.ToDigitsBytes(data.Substring(10, 2))[0] + 2000, Bravovio1107Utility.ToDigitsBytes(data.Substring(8, 2))[0],
-                    Bravovio1107Utility.ToDigitsBytes(data.Substring(6, 2))[0]).ToString());
+                // invalid day or month leaves appDate at its default, and the fields after this
+                // point are still parsed.
+                try
+                {
+                    _priceSched.appDate = DateTime.Parse(new DateTime(Bravovio1107Utility.ToDigitsBytes(data.Substring(10, 2))[0] + 2000, Bravovio1107Utility.ToDigitsBytes(data.Substring(8, 2))[0],
+                        Bravovio1107Utility.ToDigitsBytes(data.Substring(6, 2))[0]).ToString());
+                }
+                catch { }
                 _priceSched.pricing = Converter.ToUInt16(Bravovio1107Utility.ToDigitsBytes(data.Substring(12, 4)), 0, DefaultLittleEndian);
                 // Reverses all 16 bits of the pricing flags. For example, 0x0001 becomes 0x8000.
                 var chStrpricing = Convert.ToString(_priceSched.pricing, 2).PadLeft(16, '0');
@@ -768,7 +768,7 @@ namespace DALVAREL.Models
                         {
                             WStartHr = Bravovio1107Utility.ToDigitsBytes(offTimesData.Substring(0, 2))[0],
                             WEndHr = Bravovio1107Utility.ToDigitsBytes(offTimesData.Substring(2, 2))[0],
-                            CutOffTime = Bravovio1107Utility.ToDigitsBytes(offTimesData.Substring(0, 2))[0],
+                            CutOffTime = Bravovio1107Utility.ToDigitsBytes(offTimesData.Substring(4, 2))[0],
                             HolidayMonth = new byte[25],
                             HolidayDay = new byte[25],
                             WrkDays = Bravovio1107Utility.ToDigitsBytes(offTimesData.Substring(100, 2))[0],

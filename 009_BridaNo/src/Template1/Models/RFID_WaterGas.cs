@@ -42,20 +42,13 @@ namespace Template1.Models
         /// <param name="bufferData"></param>
         public void PrepareVirtualCard(List<KeyValuePair<string, byte[]>> bufferData, bool isVendingCorrection = false)
         {
-            try
-            {
-                // First() throws when there is no "CardBuffer" entry. The catch below swallows
-                // that, and the virtual card is then left as it was.
-                byte[] cardBuffer = bufferData.Where(kvp => kvp.Key == "CardBuffer").First().Value;
-                // The token string passed below is the hex form of the buffer, two characters per
-                // byte, so its length is twice the byte count.
-                PaymentIntegrator paymentIntegrator = new PaymentIntegrator(cardBuffer.Length * 2, GetTotalBufferSector(cardBuffer.Length), cardBuffer.Length, false, false);
-                bool isSuccessful = virtualCard.GetVirtualCardFromToken(paymentIntegrator, cardBuffer.ToHexString(), false);
-            }
-            catch (Exception ex)
-            {
-                
-            }
+            // First() throws when there is no "CardBuffer" entry, and the exception is passed on
+            // to the caller.
+            byte[] cardBuffer = bufferData.Where(kvp => kvp.Key == "CardBuffer").First().Value;
+            // The token string passed below is the hex form of the buffer, two characters per
+            // byte, so its length is twice the byte count.
+            PaymentIntegrator paymentIntegrator = new PaymentIntegrator(cardBuffer.Length * 2, GetTotalBufferSector(cardBuffer.Length), cardBuffer.Length, false, false);
+            bool isSuccessful = virtualCard.GetVirtualCardFromToken(paymentIntegrator, cardBuffer.ToHexString(), false);
         }
 
         /// <summary>
@@ -824,7 +817,7 @@ namespace Template1.Models
                         {
                             WStartHr = (gmdpData.Substring(0, 2)).ToDigitsBytes()[0],
                             WEndHr = (gmdpData.Substring(2, 2)).ToDigitsBytes()[0],
-                            CutOffTime = (gmdpData.Substring(0, 2)).ToDigitsBytes()[0],
+                            CutOffTime = (gmdpData.Substring(4, 2)).ToDigitsBytes()[0],
                             HolidayMonth = new byte[25],
                             HolidayDay = new byte[25],
                             WrkDays = (gmdpData.Substring(100, 2)).ToDigitsBytes()[0],
