@@ -121,19 +121,22 @@ namespace BridaNo
             if ((setDIList != null && setDIList.Count > 0)
                 && GetPackageDataFromSetParameter(decparam, encryptmode, encryptKey, setDIList, setDataList, ref setparamlist))
             {
-                AddPackageDataToList(setparamlist, ref packagedatalist);
+                if (!AddPackageDataToList(setparamlist, ref packagedatalist) && setparamlist.Count > 0)
+                    return false;
             }
             setparamlist = new List<byte[]>();
             if ((readlist != null && readlist.Count > 0)
                 && GetPackageDataFromReadParameter(readlist, ref setparamlist))
             {
-                AddPackageDataToList(setparamlist, ref packagedatalist);
+                if (!AddPackageDataToList(setparamlist, ref packagedatalist) && setparamlist.Count > 0)
+                    return false;
             }
             setparamlist = new List<byte[]>();
             if ((tokenlist != null && tokenlist.Count > 0)
                 && GetPackageDataFromTokienList(tokenlist, ref setparamlist))
             {
-                AddPackageDataToList(setparamlist, ref packagedatalist);
+                if (!AddPackageDataToList(setparamlist, ref packagedatalist) && setparamlist.Count > 0)
+                    return false;
             }
             // The key change is placed after the parameter writes, which are encrypted with the
             // key in force before the change.
@@ -151,7 +154,8 @@ namespace BridaNo
             if ((historylist != null && historylist.Count > 0)
                && GetPackageDataFromReadHistoryRecordList(historylist, ref setparamlist))
             {
-                AddPackageDataToList(setparamlist, ref packagedatalist);
+                if (!AddPackageDataToList(setparamlist, ref packagedatalist) && setparamlist.Count > 0)
+                    return false;
             }
             return SetDataAreaIntoCardBytes(packagedatalist, ref cardbytes);
         }
@@ -470,10 +474,10 @@ namespace BridaNo
                 packagebyteslist = new List<byte[]>();
             foreach (byte[] package in packdatalist)
             {
-                // Packages past the 62-slot limit are dropped quietly and the method still returns
-                // true, so later groups may be cut off.
+                // Packages past the 62-slot limit are not added and the method returns false, so
+                // the caller can stop the build.
                 if (!CheckIfOverAddPackage(packagebyteslist.Count, 1))
-                    break;
+                    return false;
                 packagebyteslist.Add(package);
             }
             return true;
