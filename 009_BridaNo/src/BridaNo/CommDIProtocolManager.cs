@@ -494,7 +494,7 @@ namespace BridaNo
                 STSCardPackage pack = datatometer[i];
                 // The else-if chain means a package with several action DIs counts only for the
                 // first match; the last matching package wins.
-                if (pack.DIList.Contains("10001200"))
+                if (pack.DIList.Contains("10001200") || pack.DIList.Contains("10002200"))
                 {
                     setPriceSched = i;
                 }
