@@ -474,6 +474,7 @@ namespace BridaNo
                     // Column 3 must be an integer; Int32.Parse throws otherwise.
                     oDataIdentification.DataLength = Int32.Parse(rowvaluelist[3]);
                     m_dic_DI.Add(currDI, oDataIdentification);
+                    prevDI = currDI;
                 }
                 //加入DI
                 if (StringToDIItem(rowvaluelist, ref oDataIdentification))
