@@ -226,6 +226,7 @@ namespace BridaNo
                 idx1 = Const_HEXStringElements.IndexOf(tmp[1]);
                 if (idx0 < 0 || idx1 < 0)
                 {
+                    bytes = null;
                     return false;
                 }
 
