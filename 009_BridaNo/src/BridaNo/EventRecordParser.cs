@@ -243,6 +243,10 @@ namespace BridaNo
             {
                 return isV1 ? Const_RecordLength_IllagelCard : Const_RecordLength_IllagelCard_6BytesDateTime;
             }
+            else if (eventtype == eMeterEventType.ResetMeterTime)
+            {
+                return isV1 ? Const_RecordLength_ResetMeterTime : Const_RecordLength_ResetMeterTime_6BytesDateTime;
+            }
 
             // Every type not listed above falls back to the common, timestamp-only length of 5 or
             // 6.
