@@ -15,7 +15,8 @@ namespace Template1.Models
         protected CardSize CardSize;
 
         /// <summary>
-        /// cardSize is stored, but the virtual card is always created as 32K with the default key
+        /// cardSize is stored and used for the virtual card of a given payment integrator; without
+        /// one, the virtual card is created as 32K. Either is created with the default key
         /// and full tokens.
         /// </summary>
         public RFIDCard_1107(MeterModelCode meterType, int firmwareVersion = 265, CardSize cardSize = CardSize.Card32K, PaymentIntegrator paymentIntegrator = null)
@@ -28,7 +29,7 @@ namespace Template1.Models
 
                 if (paymentIntegrator != null)
                 {
-                    SetPaymentIntegrator(paymentIntegrator, "FFFFFFFFFFFF", CardSize.Card32K);
+                    SetPaymentIntegrator(paymentIntegrator, "FFFFFFFFFFFF", cardSize);
                 }
                 else
                 {
