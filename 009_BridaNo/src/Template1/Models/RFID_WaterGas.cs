@@ -76,7 +76,7 @@ namespace Template1.Models
                 totalSector = 32 + ((totalSector - 32) / 4);
                 // This compares 128 blocks plus 16 per large sector against the block total, so
                 // that a partly filled large sector still counts as one more.
-                if ((128 + ((totalSector - 32) / 4) * 16) < totalBlocks)
+                if ((128 + (totalSector - 32) * 16) < totalBlocks)
                 {
                     totalSector += 1;
                 }
@@ -543,7 +543,11 @@ namespace Template1.Models
                 result.monthFeesOptions = Convert.ToByte(newMonthFeesOptionsOrder, 2);
 
                 //Tariff Configuration
-                result.appDate = DateTime.Parse(new DateTime((sppBuffer.Substring(10, 2)).ToDigitsBytes()[0] + 2000, (int)(sppBuffer.Substring(8, 2)).ToDigitsBytes()[0], (int)(sppBuffer.Substring(6, 2)).ToDigitsBytes()[0]).ToString());
+                try
+                {
+                    result.appDate = DateTime.Parse(new DateTime((sppBuffer.Substring(10, 2)).ToDigitsBytes()[0] + 2000, (int)(sppBuffer.Substring(8, 2)).ToDigitsBytes()[0], (int)(sppBuffer.Substring(6, 2)).ToDigitsBytes()[0]).ToString());
+                }
+                catch { }
                 result.pricing = Converter.ToUInt16((sppBuffer.Substring(12, 4)).ToDigitsBytes(), 0, true);
                 // The 16-bit pricing flags are reversed in bit order. Example: 0x0001 becomes
                 // 0x8000.
