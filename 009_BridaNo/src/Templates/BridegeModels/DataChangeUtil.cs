@@ -275,7 +275,7 @@ namespace Templates.BridegeModels
                 Array.Copy(eachMaxTimeBytes, 0, data, 77, eachMaxTimeBytes.Length);                
             }                     
 
-            data[46] = mode;
+            data[46] = (byte)keymode;
             byte[] clientidBytes = BitConverter.GetBytes(clientid);
 
             Array.Copy(clientidBytes, 0, data, 34, clientidBytes.Length);
