@@ -119,6 +119,11 @@ namespace Templates
             {
                 return eCPUErrorCode.UnKonowError;
             }
+            if (readData.Length < 6)
+            {
+                int status = readData.Length == 2 ? DataFormatProcessor_D8.BytesToInt16(readData, false) : (int)eCPUErrorCode.SUCCESS;
+                return status != (int)eCPUErrorCode.SUCCESS ? (eCPUErrorCode)status : eCPUErrorCode.UnKonowError;
+            }
             // The status word sits after the 4 challenge bytes, at offset 4. A shorter reply does
             // not pass this point as a success.
             int responseCode = DataFormatProcessor_D8.BytesToInt16(readData, 4, false);
@@ -358,7 +363,7 @@ namespace Templates
             {
                 return false;
             }
-            mCPUCardReader.ResetCPU(ref mCardUid);
+            ret = mCPUCardReader.ResetCPU(ref mCardUid);
             if (ret != eCardReaderErrorCode.Success)
             {
                 return false;
@@ -409,7 +414,7 @@ namespace Templates
             {
                 return false;
             }
-            mCPUCardReader.ResetCPU(ref mCardUid);
+            ret = mCPUCardReader.ResetCPU(ref mCardUid);
             if (ret != eCardReaderErrorCode.Success)
             {
                 return false;
