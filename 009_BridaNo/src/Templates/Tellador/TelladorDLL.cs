@@ -66,8 +66,8 @@ namespace Templates.Tellador
 
         /// <summary>
         /// Layout of the result: a 64-byte index header, then set packages first and read packages
-        /// after. If a group fails to pack, it is dropped without an error, and the card is built
-        /// from the rest.
+        /// after. If the set group fails to pack, false is returned. If the read group fails to
+        /// pack, it is dropped without an error.
         /// </summary>
         public static bool BuildCardData_forReadDataAndSetData(BridaNo.DecimalParameter decparam, string encryptKey, List<string> readlist, List<string> setDIList, List<string> setDataList, ref Byte[] cardbytes, eLS645EncryptMode encryptmode = eLS645EncryptMode.None)
         {
@@ -78,10 +78,11 @@ namespace Templates.Tellador
             // The set list and the data list are paired by position and must have the same count.
             if (setDIList != null && setDIList.Count > 0)
             {
-                if (GetPackageDataFromSetParameter(decparam, encryptmode, encryptKey, setDIList, setDataList, ref listpackdata_setparamdata))
+                if (!GetPackageDataFromSetParameter(decparam, encryptmode, encryptKey, setDIList, setDataList, ref listpackdata_setparamdata))
                 {
-                    AddPackageDataToList(listpackdata_setparamdata, ref packagebytes_alldata);
+                    return false;
                 }
+                AddPackageDataToList(listpackdata_setparamdata, ref packagebytes_alldata);
             }
             //加载读参数包
             listpackdata_readparamdata = new List<byte[]>();
@@ -445,7 +446,7 @@ namespace Templates.Tellador
             }
             else
             {
-                Array.Copy(null, 0, cardbytes, 3, waitforencrydatabytes.Length);
+                Array.Copy(waitforencrydatabytes, 0, cardbytes, 3, waitforencrydatabytes.Length);
             }
             return true;
         }
