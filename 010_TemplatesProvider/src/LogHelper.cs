@@ -128,6 +128,7 @@ namespace TemplatesProvider
                 var fields = from property in parameter.Item2.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)
                              select new { Name = property.Name, Value = property.GetValue(parameter.Item2), Type = property.FieldType };
                 var properties = from property in parameter.Item2.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                                 where property.GetIndexParameters().Length == 0
                                  select new { Name = property.Name, Value = property.GetValue(parameter.Item2, null), Type = property.PropertyType };
                 var paramsList = fields.Union(properties);
                 // A value with no public fields or properties, such as a string or int, falls back
