@@ -307,7 +307,7 @@ namespace Prirovio.CardManager.Utility
                 // splitting and writing.
                 FireErrorOccured("Error while writing card: " + e.Message);
                 FireActionOccured("Disconnect Card Reader");
-                CardReader.Disconnect();
+                CardReader?.Disconnect();
                 FireActionOccured("Card Reader Disconnected");
                 // Resetting the instance makes the next call identify the reader again instead of
                 // reusing this one.

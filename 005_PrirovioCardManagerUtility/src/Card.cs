@@ -135,7 +135,7 @@ namespace Prirovio.CardManager.Utility
             {
                 FireErrorOccured($"Error while reading Unique ID: {ex.Message}");
                 FireActionOccured("Disconnect Card Reader");
-                CardReader.Disconnect();
+                CardReader?.Disconnect();
                 FireActionOccured("Card Reader Disconnected");
                 CardReaderInstance.Reset();
                 FireActionOccured("Card Reader Instance reset");
@@ -223,7 +223,7 @@ namespace Prirovio.CardManager.Utility
             {
                 FireErrorOccured($"Error while reading Unique ID: {ex.Message}");
                 FireActionOccured("Disconnect Card Reader");
-                CardReader.Disconnect();
+                CardReader?.Disconnect();
                 FireActionOccured("Card Reader Disconnected");
                 CardReaderInstance.Reset();
                 FireActionOccured("Card Reader Instance reset");
