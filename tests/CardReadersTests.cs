@@ -90,7 +90,7 @@ namespace Prirovio.Tests
                 Assert.True(reader.Write(buffer));
                 var card = device.Read("memory");
                 Assert.Equal(buffer.Skip(4).Take(2).Concat(buffer.Skip(8).Take(13)), card.Skip(4).Take(2).Concat(card.Skip(8).Take(13)));
-                Assert.Equal(buffer.Skip(27).Take(990), card.Skip(27).Take(990));
+                Assert.Equal(buffer.Skip(27).Take(992), card.Skip(27).Take(992));
                 Assert.Equal(card.Take(1021), reader.Read(1024).Take(1021));
                 reader.Disconnect();
             }

@@ -321,9 +321,9 @@ namespace Prirovio.CardManager.CardReaders.Receiver.OmniKeySmartReader
                     byte[] bufferData = dataBuffer.Skip(27).Take(dataBuffer.Length - 32).ToArray();
                     int address = 27;
                     int chunkSize = 255;
-                    int remaining = bufferData.Length - 1;
+                    int remaining = bufferData.Length;
                     // With 1024 bytes the chunks go to 27, 282 and 537 with 255 bytes each, then
-                    // 226 bytes at 792. A buffer under 799 bytes leaves the last chunk empty, so
+                    // 227 bytes at 792. A buffer under 798 bytes leaves the last chunk empty, so
                     // Write returns false.
                     for (int chunk = 0; chunk < 4; chunk++)
                     {
