@@ -102,14 +102,14 @@ namespace Prirovio.Veldevex.VeldevexReaders
                         {
                             if (!(mSA < 32))
                             {
-                                if (!(Response[16] == 0x90 & Response[17] == 0x00))
+                                if (!(Response[256] == 0x90) & Response[257] != 0x00)
                                 {
                                     return null;
                                 }
                             }
                             else
                             {
-                                if (!(Response[16] == 0x90 & Response[17] == 0x00))
+                                if (!(Response[64] == 0x90) & Response[65] != 0x00)
                                 {
                                     return null;
                                 }
