@@ -109,18 +109,18 @@ namespace Prirovio.Veldevex.VeldevexReaders
                         ret = Reader.SCTransmit(Command, Response, lFEREF, ref lRespLen);
                         if ((ret == 0))
                         {
-                            // A 16-byte read returns the data followed by the status word, so the
-                            // status sits at offsets 16 and 17 for every sector size.
+                            // Large sectors and small sectors check the status at different
+                            // response offsets.
                             if (!(mSA < 32))
                             {
-                                if (!(Response[16] == 0x90 & Response[17] == 0x00))
+                                if (!(Response[256] == 0x90) & Response[257] != 0x00)
                                 {
                                     return null;
                                 }
                             }
                             else
                             {
-                                if (!(Response[16] == 0x90 & Response[17] == 0x00))
+                                if (!(Response[64] == 0x90) & Response[65] != 0x00)
                                 {
                                     return null;
                                 }
