@@ -94,14 +94,14 @@ namespace Prirovio.Veldevex.VeldevexReaders
                         {
                             // The status word follows the data. For a small sector that is 4
                             // blocks × 16 = 64 bytes, so it sits at offsets 64 and 65.
-                            if ((ResultBuffer[64] != 0x90) || (ResultBuffer[65] != 0x00))
+                            if ((ResultBuffer[64] != 0x90) & (ResultBuffer[65] != 0x00))
                                 return null;
                         }
                         else
                         {
                             // For a large sector the data is 16 blocks × 16 = 256 bytes, so the
                             // status word sits at offsets 256 and 257.
-                            if ((ResultBuffer[256] != 0x90) || (ResultBuffer[257] != 0x00))
+                            if ((ResultBuffer[256] != 0x90) & (ResultBuffer[257] != 0x00))
                                 return null;
                         }
 
