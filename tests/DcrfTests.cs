@@ -43,13 +43,15 @@ namespace Prirovio.Tests
         }
 
         [Theory]
-        [InlineData("AS", 10, BaseReader.WaterCardType.V5)]
-        [InlineData("AS", 11, BaseReader.WaterCardType.V6)]
-        [InlineData("IS", 15, BaseReader.WaterCardType.V7)]
-        public void WrittenVendorIdentifierSetsTheCardTypes(string vendor, short id, BaseReader.WaterCardType expected)
+        [InlineData("AS", 10, BaseReader.WaterCardType.V5, true)]
+        [InlineData("AS", 11, BaseReader.WaterCardType.V6, false)]
+        [InlineData("IS", 15, BaseReader.WaterCardType.V7, true)]
+        public void WrittenVendorIdentifierSetsTheCardTypes(string vendor, short id, BaseReader.WaterCardType expected, bool vendorApplication)
         {
-            using (WaterCard(new byte[16]))
+            using (var device = WaterCard(new byte[16]))
             {
+                if (!vendorApplication)
+                    System.IO.File.Delete(System.IO.Path.Combine(device.Folder, "45475948435757"));
                 Assert.Equal(0, BaseReader.WriteVendorIdentifier(id, vendor, 0x0102));
 
                 var reader = new BaseReader(0);
