@@ -24,7 +24,8 @@ namespace Prirovio.Tests
             block[3] = endian;
             block[4] = 30; block[5] = 14; block[6] = 9; block[7] = 11; block[8] = 26;   // 14:30, 9.11.(20)26
             "1.265\0".Select(c => (byte)c).ToArray().CopyTo(block, 9);
-            block[24] = 0x01;                                                           // metering bit 0: ABU
+            block[23] = 0x30; block[24] = 0x01;                                         // metering bits 12-13: 3 channels, bit 0: ABU
+            block[26] = 0x10;                                                           // control bit 20: enclosure cover open
             block[36] = 5;                                                              // state records
             if (endian == 0) { block[37] = 0x01; block[38] = 0x02; }                    // 258 events, big endian
             else { block[37] = 0x02; block[38] = 0x01; }                                // 258 events, little endian
@@ -49,6 +50,7 @@ namespace Prirovio.Tests
             Assert.Equal("1.265", decoded.FirmwareVersion);
             Assert.True(decoded.IsNewFirmware);
             Assert.Equal(MeterModelCode.ABU, decoded.MeterType);
+            Assert.Equal((3, true), (decoded.MTR_NUM_OF_CH, decoded.CTRL_ENCLOSURE_COVER_OPEN));
             Assert.Equal(34, decoded.MaxProfileRecordsPerPacket);
             Assert.Equal(5, decoded.BphRecords);
             Assert.Equal(258, decoded.EventRecords);
