@@ -68,6 +68,12 @@ namespace Prirovio.Tests
                 var card = ReadCard();
                 Assert.Equal(new byte[] { 0x22, 0x22, 0x11 }, new[] { card[16], card[64 + 32], card[128] });
                 Assert.Equal(device.Read("memory").Take(192).Where((b, i) => i % 64 < 48), card.Take(192).Where((b, i) => i % 64 < 48));
+
+                // A buffer reaching past the card's 16 sectors fails, though the one after it is written.
+                string tooLong = Convert.ToBase64String(device.Read("memory").Concat(new byte[64]).ToArray());
+                var partly = Handle(new { method = MethodType.Write, cardBuffer = new { meterProtocol = MeterProtocolType.X, cardSize = 1024, cardConnectionType = 1, cardKey = "FFFFFFFFFFFF", emg1107BufferList = new { a = tooLong, b = Image(2, 0x33) } } });
+                Assert.False((bool)partly["success"], partly.ToString());
+                Assert.Equal(0x33, ReadCard()[16]);
             }
         }
 
