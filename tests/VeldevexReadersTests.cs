@@ -9,14 +9,14 @@ namespace Prirovio.Tests
     {
         private const string ReaderName = "Virtual PC/SC Reader 0";
 
-        /// <summary>A Mifare 1K card: transport keys (FF..FF) in every trailer, data block b ends with byte b.</summary>
-        private static Device MifareCard()
+        /// <summary>A Mifare card of 64 (1K) or 256 (4K) blocks: transport keys (FF..FF) in every fourth block, data block b ends with byte b.</summary>
+        private static Device MifareCard(int blocks = 64)
         {
             var device = new Device();
             device.Write("reader", ReaderName);
             device.Write("atr", "3B 8F 80 01 80 4F 0C A0 00 00 03 06 03 00 01 00 00 00 00 6A");
-            var memory = new byte[1024];
-            for (int block = 0; block < 64; block++)
+            var memory = new byte[blocks * 16];
+            for (int block = 0; block < blocks; block++)
             {
                 var content = block % 4 == 3
                     ? new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0x07, 0x80, 0x69, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF }
@@ -45,6 +45,13 @@ namespace Prirovio.Tests
                 Assert.True(reader.WriteBlock(2, 9, "00112233445566778899AABBCCDDEEFF"));
                 Assert.Equal("00112233445566778899AABBCCDDEEFF", reader.ReadSector(2)["1"]);
                 Assert.Equal(0x11, device.Read("memory")[9 * 16 + 1]);
+                Assert.True(reader.Disconnect());
+            }
+            using (MifareCard(256))
+            {
+                var reader = (BaseReader)Activator.CreateInstance(readerType, 0);
+                Assert.True(reader.ConnectExclusive());
+                Assert.Equal(new string('0', 30) + "90", reader.ReadSector(33)["0"]);   // block 144, the first of sector 33
                 Assert.True(reader.Disconnect());
             }
         }
