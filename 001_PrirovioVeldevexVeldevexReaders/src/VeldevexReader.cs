@@ -305,12 +305,12 @@ namespace Prirovio.Veldevex.VeldevexReaders
                     commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
                     read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
-                    if (read_only != 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                    if (read_only != 0 || ReceivedByteArray[0] != 0x90 || ReceivedByteArray[1] != 0x00)
                         return false;
                 }
 
-                // Success is judged by the transmit return code alone. If the key load fails, its
-                // nonzero code makes this return false.
+                // The write's status word is checked above; here only the transmit return code is
+                // judged. If the key load fails, its nonzero code makes this return false.
                 if (read_only == 0) return true;
                 else return false;
             }

@@ -42,20 +42,13 @@ namespace Template1.Models
         /// <param name="bufferData"></param>
         public void PrepareVirtualCard(List<KeyValuePair<string, byte[]>> bufferData, bool isVendingCorrection = false)
         {
-            try
-            {
-                // First() throws when there is no "CardBuffer" entry. The catch below swallows
-                // that, and the virtual card is then left as it was.
-                byte[] cardBuffer = bufferData.Where(kvp => kvp.Key == "CardBuffer").First().Value;
-                // The token string passed below is the hex form of the buffer, two characters per
-                // byte, so its length is twice the byte count.
-                PaymentIntegrator paymentIntegrator = new PaymentIntegrator(cardBuffer.Length * 2, GetTotalBufferSector(cardBuffer.Length), cardBuffer.Length, false, false);
-                bool isSuccessful = virtualCard.GetVirtualCardFromToken(paymentIntegrator, cardBuffer.ToHexString(), false);
-            }
-            catch (Exception ex)
-            {
-                
-            }
+            // First() throws when there is no "CardBuffer" entry, and the exception is passed on
+            // to the caller.
+            byte[] cardBuffer = bufferData.Where(kvp => kvp.Key == "CardBuffer").First().Value;
+            // The token string passed below is the hex form of the buffer, two characters per
+            // byte, so its length is twice the byte count.
+            PaymentIntegrator paymentIntegrator = new PaymentIntegrator(cardBuffer.Length * 2, GetTotalBufferSector(cardBuffer.Length), cardBuffer.Length, false, false);
+            bool isSuccessful = virtualCard.GetVirtualCardFromToken(paymentIntegrator, cardBuffer.ToHexString(), false);
         }
 
         /// <summary>
@@ -83,7 +76,7 @@ namespace Template1.Models
                 totalSector = 32 + ((totalSector - 32) / 4);
                 // This compares 128 blocks plus 16 per large sector against the block total, so
                 // that a partly filled large sector still counts as one more.
-                if ((128 + ((totalSector - 32) / 4) * 16) < totalBlocks)
+                if ((128 + (totalSector - 32) * 16) < totalBlocks)
                 {
                     totalSector += 1;
                 }
@@ -550,7 +543,11 @@ namespace Template1.Models
                 result.monthFeesOptions = Convert.ToByte(newMonthFeesOptionsOrder, 2);
 
                 //Tariff Configuration
-                result.appDate = DateTime.Parse(new DateTime((sppBuffer.Substring(10, 2)).ToDigitsBytes()[0] + 2000, (int)(sppBuffer.Substring(8, 2)).ToDigitsBytes()[0], (int)(sppBuffer.Substring(6, 2)).ToDigitsBytes()[0]).ToString());
+                try
+                {
+                    result.appDate = DateTime.Parse(new DateTime((sppBuffer.Substring(10, 2)).ToDigitsBytes()[0] + 2000, (int)(sppBuffer.Substring(8, 2)).ToDigitsBytes()[0], (int)(sppBuffer.Substring(6, 2)).ToDigitsBytes()[0]).ToString());
+                }
+                catch { }
                 result.pricing = Converter.ToUInt16((sppBuffer.Substring(12, 4)).ToDigitsBytes(), 0, true);
                 // The 16-bit pricing flags are reversed in bit order. Example: 0x0001 becomes
                 // 0x8000.
@@ -824,7 +821,7 @@ namespace Template1.Models
                         {
                             WStartHr = (gmdpData.Substring(0, 2)).ToDigitsBytes()[0],
                             WEndHr = (gmdpData.Substring(2, 2)).ToDigitsBytes()[0],
-                            CutOffTime = (gmdpData.Substring(0, 2)).ToDigitsBytes()[0],
+                            CutOffTime = (gmdpData.Substring(4, 2)).ToDigitsBytes()[0],
                             HolidayMonth = new byte[25],
                             HolidayDay = new byte[25],
                             WrkDays = (gmdpData.Substring(100, 2)).ToDigitsBytes()[0],
