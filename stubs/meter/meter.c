@@ -1,5 +1,5 @@
 /*
- * Stand-in for a prepaid meter behind an optical probe, as 005's Optical_1107 talks to it: the
+ * Stand-in for a prepaid meter behind an optical probe, as Optical_1107 talks to it: the
  * IEC 62056-21 mode C sign-on, then the data readout or the meter's binary packets.
  *
  * It opens a pseudo-terminal, prints the path of its slave side (the COM port to open) on

@@ -34,7 +34,7 @@ namespace Prirovio.CardManager.Utility
         /// Configures the meter at the optical probe on comPort with the commands of the request's
         /// card buffer: each emg1107BufferList value (Base64) one command, in order, and
         /// emg1107Buffer (Base64), when given, as the configuration buffer sent last. The request
-        /// is 006's JSON object or a MessageModel. Replies {success, meterId, utilityVersion,
+        /// is the service's JSON object or a MessageModel. Replies {success, meterId, utilityVersion,
         /// error}, failures as ListComPorts does.
         /// </summary>
         public string Write1107Optical(dynamic request, int method, string comPort)
