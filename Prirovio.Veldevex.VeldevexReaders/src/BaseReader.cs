@@ -95,19 +95,18 @@ namespace Prirovio.Veldevex.VeldevexReaders
             // last pair. An empty value stores an empty key.
             set
             {
-                string text = "";
-                int num = 0;
-                int num2 = value.Length - 1;
-                for (int i = 0; i <= num2; i++)
+                string spacedKey = "";
+                int position = 0;
+                int lastIndex = value.Length - 1;
+                for (int i = 0; i <= lastIndex; i++)
                 {
-                    bool condition = i % 2 == 0;
-                    if (condition)
+                    if (i % 2 == 0)
                     {
-                        text = text + value.Substring(num, 2) + " ";
-                        num += 2;
+                        spacedKey = spacedKey + value.Substring(position, 2) + " ";
+                        position += 2;
                     }
                 }
-                this.m_activeKey = text.Trim();
+                this.m_activeKey = spacedKey.Trim();
 
             }
         }
@@ -173,12 +172,12 @@ namespace Prirovio.Veldevex.VeldevexReaders
         public byte[] HexToBytes(string Hex)
         {
             int length = Hex.Length;
-            byte[] array = new byte[(int)Math.Round((double)length / 2.0 - 1.0) + 1];
+            byte[] bytes = new byte[(int)Math.Round((double)length / 2.0 - 1.0) + 1];
             for (int i = 0; i < length; i += 2)
             {
-                array[(int)Math.Round((double)i / 2.0)] = Convert.ToByte(Hex.Substring(i, 2), 16);
+                bytes[(int)Math.Round((double)i / 2.0)] = Convert.ToByte(Hex.Substring(i, 2), 16);
             }
-            return array;
+            return bytes;
         }
 
         /// <summary>
@@ -188,15 +187,15 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// </summary>
         public byte[] ConvertToHexBytes(int number)
         {
-            string text = number.ToString("X4");
-            byte b = Convert.ToByte(text.Substring(2, 2), 16);
-            byte b2 = Convert.ToByte(text.Substring(0, 2), 16);
-            byte[] array = new byte[2]
+            string hexText = number.ToString("X4");
+            byte lowByte = Convert.ToByte(hexText.Substring(2, 2), 16);
+            byte highByte = Convert.ToByte(hexText.Substring(0, 2), 16);
+            byte[] bytes = new byte[2]
             {
-                b,
-                b2
+                lowByte,
+                highByte
             };
-            return array;
+            return bytes;
         }
 
         /// <summary>
@@ -205,7 +204,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// </summary>
         protected void InitPCSC()
         {
-            uint num = PcscApi.SCardEstablishContext(0u, IntPtr.Zero, IntPtr.Zero, ref this.mPCSCDeviceContext);
+            uint status = PcscApi.SCardEstablishContext(0u, IntPtr.Zero, IntPtr.Zero, ref this.mPCSCDeviceContext);
         }
 
         /// <summary>
@@ -214,12 +213,12 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// </summary>
         protected void ReaderListChanged(object Sender, EventArgs e)
         {
-            object obj = this.mCriticalSection;
-            ObjectFlowControl.CheckForSyncLockOnValueType(obj);
+            object lockObject = this.mCriticalSection;
+            ObjectFlowControl.CheckForSyncLockOnValueType(lockObject);
             bool lockTaken = false;
             try
             {
-                Monitor.Enter(obj, ref lockTaken);
+                Monitor.Enter(lockObject, ref lockTaken);
                 this.UpdatePCSCReaderList();
                 this.UpdateButtons(this.ReaderIndex);
             }
@@ -227,7 +226,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
             {
                 if (lockTaken)
                 {
-                    Monitor.Exit(obj);
+                    Monitor.Exit(lockObject);
                 }
             }
         }
@@ -240,16 +239,15 @@ namespace Prirovio.Veldevex.VeldevexReaders
         {
             try
             {
-                string text = "";
-                object obj = this.mCriticalSection;
-                ObjectFlowControl.CheckForSyncLockOnValueType(obj);
+                string stateText = "";
+                object lockObject = this.mCriticalSection;
+                ObjectFlowControl.CheckForSyncLockOnValueType(lockObject);
                 bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(obj, ref lockTaken);
+                    Monitor.Enter(lockObject, ref lockTaken);
                     TReaderObject tReaderObject = (TReaderObject)Sender;
-                    bool flag = tReaderObject == null;
-                    if (flag)
+                    if (tReaderObject == null)
                     {
                     }
                     else
@@ -258,32 +256,32 @@ namespace Prirovio.Veldevex.VeldevexReaders
                         {
                             case PcscApi.TCardState.csExclusive:
                                 {
-                                    text = "exclusive";
+                                    stateText = "exclusive";
                                     break;
                                 }
                             case PcscApi.TCardState.csShared:
                                 {
-                                    text = "shared";
+                                    stateText = "shared";
                                     break;
                                 }
                             case PcscApi.TCardState.csAvailable:
                                 {
-                                    text = "available";
+                                    stateText = "available";
                                     break;
                                 }
                             case PcscApi.TCardState.csBadCard:
                                 {
-                                    text = "bad card";
+                                    stateText = "bad card";
                                     break;
                                 }
                             case PcscApi.TCardState.csNoCard:
                                 {
-                                    text = "no card";
+                                    stateText = "no card";
                                     break;
                                 }
                             default:
                                 {
-                                    text = "unknown";
+                                    stateText = "unknown";
                                     break;
                                 }
                         }
@@ -295,14 +293,13 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 {
                     if (lockTaken)
                     {
-                        Monitor.Exit(obj);
+                        Monitor.Exit(lockObject);
                     }
                 }
             }
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -318,45 +315,41 @@ namespace Prirovio.Veldevex.VeldevexReaders
         {
             try
             {
-                bool flag = false;
-                ArrayList arrayList = null;
+                bool readerFound = false;
+                ArrayList readerNames = null;
                 TReaderObject tReaderObject = null;
-                arrayList = new ArrayList();
-                this.GetPCSCReaderList(arrayList);
-                int num = this.mReaderList.Count - 1;
-                for (int i = num; i >= 0; i += -1)
+                readerNames = new ArrayList();
+                this.GetPCSCReaderList(readerNames);
+                int lastIndex = this.mReaderList.Count - 1;
+                for (int i = lastIndex; i >= 0; i += -1)
                 {
                     tReaderObject = (TReaderObject)this.mReaderList[i];
-                    bool flag2 = !arrayList.Contains(tReaderObject.ReaderName);
-                    if (flag2)
+                    if (!readerNames.Contains(tReaderObject.ReaderName))
                     {
                         this.mReaderList.Remove(tReaderObject);
-                        bool flag3 = tReaderObject != null;
-                        if (flag3)
+                        if (tReaderObject != null)
                         {
                             tReaderObject.Dispose();
                         }
                     }
                 }
-                IEnumerator enumerator = arrayList.GetEnumerator();
-                while (enumerator.MoveNext())
+                IEnumerator nameEnumerator = readerNames.GetEnumerator();
+                while (nameEnumerator.MoveNext())
                 {
-                    string text = Conversions.ToString(enumerator.Current);
-                    flag = false;
-                    IEnumerator enumerator2 = this.mReaderList.GetEnumerator();
-                    while (enumerator2.MoveNext())
+                    string readerName = Conversions.ToString(nameEnumerator.Current);
+                    readerFound = false;
+                    IEnumerator readerEnumerator = this.mReaderList.GetEnumerator();
+                    while (readerEnumerator.MoveNext())
                     {
-                        TReaderObject tReaderObject2 = (TReaderObject)enumerator2.Current;
-                        bool flag4 = Operators.CompareString(tReaderObject2.ReaderName, text, false) == 0;
-                        if (flag4)
+                        TReaderObject existingReader = (TReaderObject)readerEnumerator.Current;
+                        if (Operators.CompareString(existingReader.ReaderName, readerName, false) == 0)
                         {
-                            flag = true;
+                            readerFound = true;
                         }
                     }
-                    bool flag5 = !flag;
-                    if (flag5)
+                    if (!readerFound)
                     {
-                        tReaderObject = new TReaderObject(text, this.mPCSCDeviceContext);
+                        tReaderObject = new TReaderObject(readerName, this.mPCSCDeviceContext);
                         tReaderObject.CardStateChanged += this.CardStateChanged;
                         this.mReaderList.Add(tReaderObject);
                         tReaderObject.Start();
@@ -366,7 +359,6 @@ namespace Prirovio.Veldevex.VeldevexReaders
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -382,29 +374,27 @@ namespace Prirovio.Veldevex.VeldevexReaders
         {
             try
             {
-                byte[] array = null;
-                uint num = 0u;
-                uint num2 = 0u;
-                num2 = 0u;
+                byte[] readerBytes = null;
+                uint status = 0u;
+                uint bufferSize = 0u;
+                bufferSize = 0u;
                 ReaderList.Clear();
-                num = PcscApi.SCardListReaders(this.mPCSCDeviceContext, null, null, ref num2);
-                bool flag = num == 0u;
-                if (flag)
+                status = PcscApi.SCardListReaders(this.mPCSCDeviceContext, null, null, ref bufferSize);
+                if (status == 0u)
                 {
-                    // Allocates exactly num2 bytes. The subtract-and-add form is overflow-checked.
-                    array = new byte[(int)(checked(unchecked((long)num2 - 1L) + 1L))];
-                    num = PcscApi.SCardListReaders(this.mPCSCDeviceContext, null, array, ref num2);
-                    bool flag2 = num == 0u;
-                    if (flag2)
+                    // Allocates exactly bufferSize bytes. The subtract-and-add form is
+                    // overflow-checked.
+                    readerBytes = new byte[(int)(checked(unchecked((long)bufferSize - 1L) + 1L))];
+                    status = PcscApi.SCardListReaders(this.mPCSCDeviceContext, null, readerBytes, ref bufferSize);
+                    if (status == 0u)
                     {
                         StringBuilder stringBuilder = new StringBuilder("");
-                        int num3 = (int)(checked(unchecked((long)num2 - 2L)));
-                        for (int i = 0; i <= num3; i++)
+                        int lastIndex = (int)(checked(unchecked((long)bufferSize - 2L)));
+                        for (int i = 0; i <= lastIndex; i++)
                         {
-                            bool flag3 = array[i] != 0;
-                            if (flag3)
+                            if (readerBytes[i] != 0)
                             {
-                                stringBuilder.Append(Convert.ToChar(array[i]));
+                                stringBuilder.Append(Convert.ToChar(readerBytes[i]));
                             }
                             else
                             {
@@ -424,7 +414,6 @@ namespace Prirovio.Veldevex.VeldevexReaders
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -437,28 +426,25 @@ namespace Prirovio.Veldevex.VeldevexReaders
         {
             try
             {
-                byte[] array = null;
-                uint num = 0u;
-                uint num2 = 0u;
-                num2 = 0u;
+                byte[] readerBytes = null;
+                uint status = 0u;
+                uint bufferSize = 0u;
+                bufferSize = 0u;
                 ReaderList.Clear();
-                num = PcscApi.SCardListReaders(mPCSCDeviceContext, null, null, ref num2);
-                bool flag = num == 0u;
-                if (flag)
+                status = PcscApi.SCardListReaders(mPCSCDeviceContext, null, null, ref bufferSize);
+                if (status == 0u)
                 {
-                    array = new byte[(int)(checked(unchecked((long)num2 - 1L) + 1L))];
-                    num = PcscApi.SCardListReaders(mPCSCDeviceContext, null, array, ref num2);
-                    bool flag2 = num == 0u;
-                    if (flag2)
+                    readerBytes = new byte[(int)(checked(unchecked((long)bufferSize - 1L) + 1L))];
+                    status = PcscApi.SCardListReaders(mPCSCDeviceContext, null, readerBytes, ref bufferSize);
+                    if (status == 0u)
                     {
                         StringBuilder stringBuilder = new StringBuilder("");
-                        int num3 = (int)(checked(unchecked((long)num2 - 2L)));
-                        for (int i = 0; i <= num3; i++)
+                        int lastIndex = (int)(checked(unchecked((long)bufferSize - 2L)));
+                        for (int i = 0; i <= lastIndex; i++)
                         {
-                            bool flag3 = array[i] != 0;
-                            if (flag3)
+                            if (readerBytes[i] != 0)
                             {
-                                stringBuilder.Append(Convert.ToChar(array[i]));
+                                stringBuilder.Append(Convert.ToChar(readerBytes[i]));
                             }
                             else
                             {
@@ -478,7 +464,6 @@ namespace Prirovio.Veldevex.VeldevexReaders
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -491,18 +476,15 @@ namespace Prirovio.Veldevex.VeldevexReaders
         {
             try
             {
-                bool flag = ReaderIndex < 0;
-                if (flag)
+                if (ReaderIndex < 0)
                 {
                 }
                 else
                 {
                     TReaderObject tReaderObject = (TReaderObject)this.mReaderList[ReaderIndex];
-                    bool flag2 = tReaderObject.CardState == PcscApi.TCardState.csAvailable || tReaderObject.CardState == PcscApi.TCardState.csExclusive || tReaderObject.CardState == PcscApi.TCardState.csShared;
-                    if (flag2)
+                    if (tReaderObject.CardState == PcscApi.TCardState.csAvailable || tReaderObject.CardState == PcscApi.TCardState.csExclusive || tReaderObject.CardState == PcscApi.TCardState.csShared)
                     {
-                        bool cardHandleValid = tReaderObject.CardHandleValid;
-                        if (cardHandleValid)
+                        if (tReaderObject.CardHandleValid)
                         {
                         }
                         else
@@ -514,7 +496,6 @@ namespace Prirovio.Veldevex.VeldevexReaders
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -563,33 +544,33 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// </summary>
         public static string GetReaderName(int ReaderIndex)
         {
-            ArrayList arrayList = new ArrayList();
+            ArrayList readerNames = new ArrayList();
             PcscApi tPCSC = new PcscApi();
             IntPtr laContext = default;
-            uint num = PcscApi.SCardEstablishContext(0u, IntPtr.Zero, IntPtr.Zero, ref laContext);
-            BaseReader.GetPCSCReaderList(arrayList, laContext);
-            bool flag = arrayList.Count <= 0;
+            uint status = PcscApi.SCardEstablishContext(0u, IntPtr.Zero, IntPtr.Zero, ref laContext);
+            BaseReader.GetPCSCReaderList(readerNames, laContext);
+            bool noReaders = readerNames.Count <= 0;
             string result;
-            if (flag)
+            if (noReaders)
             {
                 result = "";
             }
             else
             {
-                string text = Conversions.ToString(arrayList[ReaderIndex]);
-                result = text;
+                string readerName = Conversions.ToString(readerNames[ReaderIndex]);
+                result = readerName;
             }
             return result;
         }
 
         public static ArrayList GetReadersList()
         {
-            ArrayList arrayList = new ArrayList();
+            ArrayList readerNames = new ArrayList();
             PcscApi tPCSC = new PcscApi();
             IntPtr laContext = default;
-            uint num = PcscApi.SCardEstablishContext(0u, IntPtr.Zero, IntPtr.Zero, ref laContext);
-            BaseReader.GetPCSCReaderList(arrayList, laContext);
-            return arrayList;
+            uint status = PcscApi.SCardEstablishContext(0u, IntPtr.Zero, IntPtr.Zero, ref laContext);
+            BaseReader.GetPCSCReaderList(readerNames, laContext);
+            return readerNames;
         }
 
         /// <summary>
@@ -602,17 +583,15 @@ namespace Prirovio.Veldevex.VeldevexReaders
             bool result;
             try
             {
-                bool flag = ReaderIndex < 0;
-                if (flag)
+                if (ReaderIndex < 0)
                 {
                     result = false;
                 }
                 else
                 {
                     TReaderObject tReaderObject = (TReaderObject)this.mReaderList[ReaderIndex];
-                    uint num = tReaderObject.SCConnect(2u);
-                    bool flag2 = num == 0u;
-                    if (flag2)
+                    uint status = tReaderObject.SCConnect(2u);
+                    if (status == 0u)
                     {
                         result = true;
                     }
@@ -634,17 +613,15 @@ namespace Prirovio.Veldevex.VeldevexReaders
             bool result;
             try
             {
-                bool flag = ReaderIndex < 0;
-                if (flag)
+                if (ReaderIndex < 0)
                 {
                     result = false;
                 }
                 else
                 {
                     TReaderObject tReaderObject = (TReaderObject)this.mReaderList[ReaderIndex];
-                    uint num = tReaderObject.SCConnect(1u);
-                    bool flag2 = num == 0u;
-                    if (flag2)
+                    uint status = tReaderObject.SCConnect(1u);
+                    if (status == 0u)
                     {
                         result = true;
                     }
@@ -666,17 +643,15 @@ namespace Prirovio.Veldevex.VeldevexReaders
             bool result;
             try
             {
-                bool flag = ReaderIndex < 0;
-                if (flag)
+                if (ReaderIndex < 0)
                 {
                     result = false;
                 }
                 else
                 {
                     TReaderObject tReaderObject = (TReaderObject)this.mReaderList[ReaderIndex];
-                    uint num = tReaderObject.SCDisconnect();
-                    bool flag2 = num == 0u;
-                    if (flag2)
+                    uint status = tReaderObject.SCDisconnect();
+                    if (status == 0u)
                     {
                         result = true;
                     }
@@ -696,50 +671,47 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// <summary>
         /// Two steps are required, in this order. First the active key is loaded into the reader,
         /// then the sector is authenticated with it. Success needs a zero transport status and the
-        /// status bytes 0x90 0x00 (144, 0). Buffers are reset between commands, because num2 is
-        /// updated in place by SCTransmit and must again be the full 260. Any exception gives
-        /// false.
+        /// status bytes 0x90 0x00 (144, 0). Buffers are reset between commands, because
+        /// responseLength is updated in place by SCTransmit and must again be the full 260. Any
+        /// exception gives false.
         /// </summary>
         public bool Authenticate(byte SectionNumber)
         {
             bool result;
-            uint num = 0u;
-            uint num2 = 260u;
-            byte[] array = new byte[260];
-            byte[] array2 = new byte[260];
+            uint commandLength = 0u;
+            uint responseLength = 260u;
+            byte[] commandBytes = new byte[260];
+            byte[] responseBytes = new byte[260];
             try
             {
-                bool flag = ReaderIndex < 0;
-                if (flag)
+                if (ReaderIndex < 0)
                 {
                     result = false;
                 }
                 else
                 {
                     TReaderObject tReaderObject = (TReaderObject)this.mReaderList[ReaderIndex];
-                    string text = "";
+                    string commandText = "";
                     StringBuilder stringBuilder = new StringBuilder();
-                    uint num3 = 222u;
-                    int num4 = (int)SectionNumber;
+                    uint transmitStatus = 222u;
+                    int sectorNumber = (int)SectionNumber;
                     // Command text plus the six key bytes from m_activeKey. The key must be six
                     // bytes, or the stated length byte no longer matches.
-                    text = Convert.ToString("FF 82 00 60 06 ") + this.m_activeKey;
-                    num = Convert.ToUInt32(TTools.HexStringToByteArray(text, array));
-                    num3 = tReaderObject.SCTransmit(array, array2, num, ref num2);
-                    bool flag2 = num3 == 0u & array2[0] == 144 & array2[1] == 0;
-                    if (flag2)
+                    commandText = Convert.ToString("FF 82 00 60 06 ") + this.m_activeKey;
+                    commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(commandText, commandBytes));
+                    transmitStatus = tReaderObject.SCTransmit(commandBytes, responseBytes, commandLength, ref responseLength);
+                    if (transmitStatus == 0u & responseBytes[0] == 144 & responseBytes[1] == 0)
                     {
-                        num = 0u;
-                        num2 = 260u;
-                        array = new byte[260];
-                        array2 = new byte[260];
+                        commandLength = 0u;
+                        responseLength = 260u;
+                        commandBytes = new byte[260];
+                        responseBytes = new byte[260];
                         // The sector number goes in as two hex digits. The doubled space before
                         // "00" relies on HexStringToByteArray tolerating extra spaces.
-                        text = "FF 86 00 00 05 " + string.Format("{0:X2} ", num4) + " 00 06 60 01";
-                        num = Convert.ToUInt32(TTools.HexStringToByteArray(text, array));
-                        num3 = tReaderObject.SCTransmit(array, array2, num, ref num2);
-                        bool flag3 = num3 == 0u & array2[0] == 144 & array2[1] == 0;
-                        if (flag3)
+                        commandText = "FF 86 00 00 05 " + string.Format("{0:X2} ", sectorNumber) + " 00 06 60 01";
+                        commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(commandText, commandBytes));
+                        transmitStatus = tReaderObject.SCTransmit(commandBytes, responseBytes, commandLength, ref responseLength);
+                        if (transmitStatus == 0u & responseBytes[0] == 144 & responseBytes[1] == 0)
                         {
                             result = true;
                         }
@@ -757,7 +729,6 @@ namespace Prirovio.Veldevex.VeldevexReaders
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 result = false;
                 ProjectData.ClearProjectError();
             }
@@ -788,61 +759,56 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// </summary>
         protected bool WriteAll()
         {
-            uint num = 0u;
-            uint num2 = 260u;
-            byte[] array = new byte[260];
-            byte[] array2 = new byte[260];
+            uint commandLength = 0u;
+            uint responseLength = 260u;
+            byte[] commandBytes = new byte[260];
+            byte[] responseBytes = new byte[260];
             bool result;
             try
             {
-                bool flag = ReaderIndex < 0;
-                if (flag)
+                if (ReaderIndex < 0)
                 {
                     result = false;
                 }
                 else
                 {
                     TReaderObject tReaderObject = (TReaderObject)this.mReaderList[ReaderIndex];
-                    string text = "";
-                    int num3 = 0;
+                    string commandText = "";
+                    int writeCount = 0;
                     // Upper bound is inclusive, so there are 40 passes.
-                    int num4 = 39;
+                    int lastIndex = 39;
                     StringBuilder stringBuilder = new StringBuilder();
-                    uint num5 = 222u;
-                    for (int i = 0; i <= num4; i++)
+                    uint transmitStatus = 222u;
+                    for (int i = 0; i <= lastIndex; i++)
                     {
-                        text = Convert.ToString("FF 82 00 60 06 ") + this.m_activeKey;
-                        num = Convert.ToUInt32(TTools.HexStringToByteArray(text, array));
-                        num5 = tReaderObject.SCTransmit(array, array2, num, ref num2);
-                        bool flag2 = num5 == 0u & array2[0] == 144 & array2[1] == 0;
-                        if (flag2)
+                        commandText = Convert.ToString("FF 82 00 60 06 ") + this.m_activeKey;
+                        commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(commandText, commandBytes));
+                        transmitStatus = tReaderObject.SCTransmit(commandBytes, responseBytes, commandLength, ref responseLength);
+                        if (transmitStatus == 0u & responseBytes[0] == 144 & responseBytes[1] == 0)
                         {
-                            num = 0u;
-                            num2 = 260u;
-                            array = new byte[260];
-                            array2 = new byte[260];
-                            bool flag3 = i < 32;
-                            if (flag3)
+                            commandLength = 0u;
+                            responseLength = 260u;
+                            commandBytes = new byte[260];
+                            responseBytes = new byte[260];
+                            if (i < 32)
                             {
-                                text = "FF D7 00 " + string.Format("{0:X2} ", i) + " 30 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03";
+                                commandText = "FF D7 00 " + string.Format("{0:X2} ", i) + " 30 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03";
                             }
                             else
                             {
-                                text = "FF D7 00 " + string.Format("{0:X2} ", i) + " F0 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03";
+                                commandText = "FF D7 00 " + string.Format("{0:X2} ", i) + " F0 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03 03";
                             }
-                            num = Convert.ToUInt32(TTools.HexStringToByteArray(text, array));
-                            num5 = tReaderObject.SCTransmit(array, array2, num, ref num2);
-                            bool flag4 = num5 != 0u | array2[0] != 144 | array2[1] != 0;
-                            if (flag4)
+                            commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(commandText, commandBytes));
+                            transmitStatus = tReaderObject.SCTransmit(commandBytes, responseBytes, commandLength, ref responseLength);
+                            if (transmitStatus != 0u | responseBytes[0] != 144 | responseBytes[1] != 0)
                             {
                                 result = false;
                                 return result;
                             }
-                            num3++;
+                            writeCount++;
                         }
                     }
-                    bool flag5 = num5 == 0u;
-                    if (flag5)
+                    if (transmitStatus == 0u)
                     {
                         result = true;
                     }
@@ -861,89 +827,83 @@ namespace Prirovio.Veldevex.VeldevexReaders
 
         /// <summary>
         /// For indices 0 to 15 it loads the key, authenticates the index, reads, and appends the
-        /// response as 16-byte hex lines. num7 + 1 lines are appended, which is 3 lines (48 bytes)
-        /// here, because i never reaches 32 with num6 = 15. An index whose key load, authentication
-        /// or read fails adds nothing. The result is all lines joined, or empty if the index is
-        /// negative.
+        /// response as 16-byte hex lines. lastLineIndex + 1 lines are appended, which is 3 lines
+        /// (48 bytes) here, because i never reaches 32 with lastIndex = 15. An index whose key
+        /// load, authentication or read fails adds nothing. The result is all lines joined, or
+        /// empty if the index is negative.
         /// </summary>
         public string ReadAll()
         {
-            uint num = 0u;
-            uint num2 = 260u;
-            byte[] array = new byte[260];
-            byte[] array2 = new byte[260];
+            uint commandLength = 0u;
+            uint responseLength = 260u;
+            byte[] commandBytes = new byte[260];
+            byte[] responseBytes = new byte[260];
             string result;
             try
             {
-                bool flag = ReaderIndex < 0;
-                if (flag)
+                if (ReaderIndex < 0)
                 {
                     result = string.Empty;
                 }
                 else
                 {
                     TReaderObject tReaderObject = (TReaderObject)this.mReaderList[ReaderIndex];
-                    string text = "";
-                    int num3 = 0;
-                    int num4 = 128;
-                    int num5 = 0;
+                    string commandText = "";
+                    int blockIndex = 0;
+                    int blockAddress = 128;
+                    int keyLoadCount = 0;
                     // Inclusive upper bound of the index loop.
-                    int num6 = 15;
-                    int num7 = 2;
+                    int lastIndex = 15;
+                    int lastLineIndex = 2;
                     StringBuilder stringBuilder = new StringBuilder();
-                    int num8 = num6;
-                    for (int i = 0; i <= num8; i++)
+                    int indexLoopEnd = lastIndex;
+                    for (int i = 0; i <= indexLoopEnd; i++)
                     {
-                        text = Convert.ToString("FF 82 00 60 06 ") + this.m_activeKey;
-                        num = Convert.ToUInt32(TTools.HexStringToByteArray(text, array));
-                        uint num9 = tReaderObject.SCTransmit(array, array2, num, ref num2);
-                        bool flag2 = num9 == 0u & array2[0] == 144 & array2[1] == 0;
-                        if (flag2)
+                        commandText = Convert.ToString("FF 82 00 60 06 ") + this.m_activeKey;
+                        commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(commandText, commandBytes));
+                        uint transmitStatus = tReaderObject.SCTransmit(commandBytes, responseBytes, commandLength, ref responseLength);
+                        if (transmitStatus == 0u & responseBytes[0] == 144 & responseBytes[1] == 0)
                         {
-                            bool flag3 = i > 31;
-                            if (flag3)
+                            if (i > 31)
                             {
-                                num4 += 16;
+                                blockAddress += 16;
                             }
-                            bool flag4 = i >= 32;
-                            if (flag4)
+                            if (i >= 32)
                             {
-                                num7 = 14;
+                                lastLineIndex = 14;
                             }
                             else
                             {
-                                num7 = 2;
+                                lastLineIndex = 2;
                             }
-                            num = 0u;
-                            num2 = 260u;
-                            array = new byte[260];
-                            array2 = new byte[260];
-                            text = "FF 86 00 00 05 " + i.ToString("X2") + " 00 06 60 01";
-                            num = Convert.ToUInt32(TTools.HexStringToByteArray(text, array));
-                            num9 = tReaderObject.SCTransmit(array, array2, num, ref num2);
-                            bool flag5 = num9 == 0u & array2[0] == 144 & array2[1] == 0;
-                            if (flag5)
+                            commandLength = 0u;
+                            responseLength = 260u;
+                            commandBytes = new byte[260];
+                            responseBytes = new byte[260];
+                            commandText = "FF 86 00 00 05 " + i.ToString("X2") + " 00 06 60 01";
+                            commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(commandText, commandBytes));
+                            transmitStatus = tReaderObject.SCTransmit(commandBytes, responseBytes, commandLength, ref responseLength);
+                            if (transmitStatus == 0u & responseBytes[0] == 144 & responseBytes[1] == 0)
                             {
-                                num = 0u;
-                                num2 = 260u;
-                                array = new byte[260];
-                                array2 = new byte[260];
-                                text = "FF B1 00 " + string.Format("{0:X2} ", i) + " 00";
-                                num = Convert.ToUInt32(TTools.HexStringToByteArray(text, array));
-                                num9 = tReaderObject.SCTransmit(array, array2, num, ref num2);
-                                bool flag6 = num9 == 0u && num2 >= 2u && array2[num2 - 2u] == 144 && array2[num2 - 1u] == 0;
-                                if (flag6)
+                                commandLength = 0u;
+                                responseLength = 260u;
+                                commandBytes = new byte[260];
+                                responseBytes = new byte[260];
+                                commandText = "FF B1 00 " + string.Format("{0:X2} ", i) + " 00";
+                                commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(commandText, commandBytes));
+                                transmitStatus = tReaderObject.SCTransmit(commandBytes, responseBytes, commandLength, ref responseLength);
+                                if (transmitStatus == 0u && responseLength >= 2u && responseBytes[responseLength - 2u] == 144 && responseBytes[responseLength - 1u] == 0)
                                 {
-                                    int num10 = 0;
-                                    int num11 = num7;
-                                    for (int j = 0; j <= num11; j++)
+                                    int responseOffset = 0;
+                                    int lineLoopEnd = lastLineIndex;
+                                    for (int j = 0; j <= lineLoopEnd; j++)
                                     {
-                                        stringBuilder.AppendLine(TTools.ByteArrayToHexStringSplitter(array2, 16u, num10));
-                                        num10 += 16;
+                                        stringBuilder.AppendLine(TTools.ByteArrayToHexStringSplitter(responseBytes, 16u, responseOffset));
+                                        responseOffset += 16;
                                     }
                                 }
                             }
-                            num5++;
+                            keyLoadCount++;
                         }
                     }
                     result = stringBuilder.ToString();
@@ -967,15 +927,13 @@ namespace Prirovio.Veldevex.VeldevexReaders
             string result;
             try
             {
-                string[] array = ((TReaderObject)this.mReaderList[ReaderIndex]).ATR.Split(new char[]
+                string[] atrTokens = ((TReaderObject)this.mReaderList[ReaderIndex]).ATR.Split(new char[]
                 {
                     ' '
                 });
-                bool flag = array.Length == 1;
-                if (flag)
+                if (atrTokens.Length == 1)
                 {
-                    bool flag2 = ReaderIndex == 0;
-                    if (flag2)
+                    if (ReaderIndex == 0)
                     {
                         ReaderIndex = 1;
                     }
@@ -983,19 +941,17 @@ namespace Prirovio.Veldevex.VeldevexReaders
                     {
                         ReaderIndex = 0;
                     }
-                    array = ((TReaderObject)this.mReaderList[ReaderIndex]).ATR.Split(new char[]
+                    atrTokens = ((TReaderObject)this.mReaderList[ReaderIndex]).ATR.Split(new char[]
                     {
                         ' '
                     });
                 }
-                result = array[14];
+                result = atrTokens[14];
             }
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                bool flag3 = ReaderIndex == 0;
-                if (flag3)
+                if (ReaderIndex == 0)
                 {
                     ReaderIndex = 1;
                 }
@@ -1003,11 +959,11 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 {
                     ReaderIndex = 0;
                 }
-                string[] array = ((TReaderObject)this.mReaderList[ReaderIndex]).ATR.Split(new char[]
+                string[] atrTokens = ((TReaderObject)this.mReaderList[ReaderIndex]).ATR.Split(new char[]
                 {
                     ' '
                 });
-                result = array[14];
+                result = atrTokens[14];
                 ProjectData.ClearProjectError();
             }
             return result;
@@ -1020,30 +976,28 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// </summary>
         protected string formatString(string Data)
         {
-            string text = "";
-            int num = (int)Math.Round((double)Data.Length / 2.0);
-            int num2 = 0;
-            int num3 = Data.Length - 1;
-            for (int i = 0; i <= num3; i++)
+            string formatted = "";
+            int byteCount = (int)Math.Round((double)Data.Length / 2.0);
+            int position = 0;
+            int lastIndex = Data.Length - 1;
+            for (int i = 0; i <= lastIndex; i++)
             {
-                bool flag = i % 2 == 0;
-                if (flag)
+                if (i % 2 == 0)
                 {
-                    text = text + Data.Substring(num2, 2) + " ";
-                    num2 += 2;
+                    formatted = formatted + Data.Substring(position, 2) + " ";
+                    position += 2;
                 }
             }
-            text = text.Trim();
-            bool flag2 = num < 16;
-            if (flag2)
+            formatted = formatted.Trim();
+            if (byteCount < 16)
             {
-                int num4 = 16 - num;
-                for (int j = 1; j <= num4; j++)
+                int padCount = 16 - byteCount;
+                for (int j = 1; j <= padCount; j++)
                 {
-                    text += " 00";
+                    formatted += " 00";
                 }
             }
-            return text;
+            return formatted;
         }
 
         /// <summary>
@@ -1053,25 +1007,24 @@ namespace Prirovio.Veldevex.VeldevexReaders
         /// </summary>
         protected string formatString(Hashtable htSectorData)
         {
-            string text = "";
-            int num = 0;
-            int num2 = htSectorData.Count - 1;
-            for (int i = 0; i <= num2; i++)
+            string formatted = "";
+            int position = 0;
+            int lastEntryIndex = htSectorData.Count - 1;
+            for (int i = 0; i <= lastEntryIndex; i++)
             {
-                num = 0;
-                string text2 = htSectorData[i.ToString()].ToString();
-                int num3 = text2.Length - 1;
-                for (int j = 0; j <= num3; j++)
+                position = 0;
+                string entryHex = htSectorData[i.ToString()].ToString();
+                int lastCharIndex = entryHex.Length - 1;
+                for (int j = 0; j <= lastCharIndex; j++)
                 {
-                    bool flag = j % 2 == 0;
-                    if (flag)
+                    if (j % 2 == 0)
                     {
-                        text = text + text2.Substring(num, 2) + " ";
-                        num += 2;
+                        formatted = formatted + entryHex.Substring(position, 2) + " ";
+                        position += 2;
                     }
                 }
             }
-            return text;
+            return formatted;
         }
         /// <summary>
         /// Verifies a PIN given as hex text. lLen is the byte count passed to the card and must fit
@@ -1104,9 +1057,9 @@ namespace Prirovio.Veldevex.VeldevexReaders
             TReaderObject aReader = (TReaderObject)mReaderList[ReaderIndex];
             strDevice = System.Convert.ToString(aReader.ReaderName);
             lReturn = ((IntPtr)MCardDeclarations.MCardShutdown(mMCardContext)).ToInt64();
-            long mMCardContext2 = (long)mMCardContext;
-            lReturn = ((IntPtr)MCardDeclarations.MCardInitialize(mPCSCDeviceContext, ref strDevice, ref mMCardContext2, ref retVal)).ToInt64();
-            mMCardContext = (IntPtr)mMCardContext2;
+            long contextValue = (long)mMCardContext;
+            lReturn = ((IntPtr)MCardDeclarations.MCardInitialize(mPCSCDeviceContext, ref strDevice, ref contextValue, ref retVal)).ToInt64();
+            mMCardContext = (IntPtr)contextValue;
             if (lReturn != 0)
             {
                 lReturn = ((IntPtr)MCardDeclarations.MCardShutdown(mMCardContext)).ToInt64();
@@ -1257,26 +1210,25 @@ namespace Prirovio.Veldevex.VeldevexReaders
             string strData = "";
             while (a <= data.Length)
             {
-                strData += HexadecimalToString(Conversions.ToString(Strings.Asc(data.Substring(a - 1, 1))));
+                strData += DecimalToHexString(Conversions.ToString(Strings.Asc(data.Substring(a - 1, 1))));
                 a += 1;
             }
             return strData;
         }
         /// <summary>
-        /// Despite its name, it parses a decimal string and returns it as two-or-more hex digits:
-        /// "65" gives "41". Parse errors are written to the console and give "".
+        /// Parses a decimal string and returns it as two-or-more hex digits: "65" gives "41".
+        /// Parse errors are written to the console and give "".
         /// </summary>
-        protected string HexadecimalToString(string hexString)
+        protected string DecimalToHexString(string decimalString)
         {
             try
             {
-                return int.Parse(hexString).ToString("X2");
+                return int.Parse(decimalString).ToString("X2");
             }
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                Console.WriteLine(ex2.Message);
+                Console.WriteLine(ex.Message);
                 ProjectData.ClearProjectError();
             }
             return string.Empty;
