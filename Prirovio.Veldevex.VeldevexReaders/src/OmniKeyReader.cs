@@ -206,18 +206,17 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 int index = 0;
 
                 StringBuilder sb = new StringBuilder();
-                // Holds the transmit return code, not a flag. The initial 0xDE is overwritten by
-                // the first transmit.
-                UInt32 read_only = 0xDE;
+                // The initial 0xDE is overwritten by the first transmit.
+                UInt32 transmitResult = 0xDE;
                 // LOAD AUTHENTICATION KEYS
 
                 // FF 82 00 00 06 FF FF FF FF FF FF
                 cmd = Convert.ToString($"FF 82 20 00 06 ") + m_activeKey;    // Key Structure =00, Key Number =00
                 commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
                 // check if a success status has been returned
-                if (read_only == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                if (transmitResult == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
                 {
                     // Authenticate against the Address register of the data you want to read
 
@@ -230,10 +229,10 @@ namespace Prirovio.Veldevex.VeldevexReaders
                     // produce three digits and shift every following byte of the APDU.
                     cmd = "FF 86 00 00 05 01 00 " + $"{BlockNumber:X2} " + "60 00";    // Authenticate 8 records starting at Address (3 to 0), device 00 and keyNumber 00 and address to be 60 using key A				
                     commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                    read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                    transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
                     // check if a success status has been returned
-                    if (read_only == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                    if (transmitResult == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
                     {
                         commandLength = 0;
                         receivedLength = intBufferSize;
@@ -245,8 +244,8 @@ namespace Prirovio.Veldevex.VeldevexReaders
                         cmd = Convert.ToString($"FF D6 00 {BlockNumber:X2} " + "10 ") + formatString(BlockData).Trim();
 
                         commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                        read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
-                        if (read_only == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                        transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                        if (transmitResult == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
                             return true;
                         else
                             return false;
@@ -274,7 +273,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 TReaderObject ReaderObject = (TReaderObject)mReaderList[ReaderIndex];
                 string cmd = "";
                 StringBuilder sb = new StringBuilder();
-                UInt32 read_only = 0xDE;
+                UInt32 transmitResult = 0xDE;
                 int iSelector = SectionNumber;
 
                 // LOAD AUTHENTICATION KEYS
@@ -282,10 +281,10 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 // FF 82 00 00 06 FF FF FF FF FF FF
                 cmd = Convert.ToString($"FF 82 20 00 06 ") + m_activeKey;    // Key Structure =00, Key Number =00
                 commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
                 // check if a success status has been returned
-                if (read_only == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                if (transmitResult == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
                 {
                     commandLength = 0;
                     receivedLength = intBufferSize;
@@ -312,15 +311,15 @@ namespace Prirovio.Veldevex.VeldevexReaders
                     }
 
                     commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                    read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                    transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
-                    if (read_only != 0 || ReceivedByteArray[0] != 0x90 || ReceivedByteArray[1] != 0x00)
+                    if (transmitResult != 0 || ReceivedByteArray[0] != 0x90 || ReceivedByteArray[1] != 0x00)
                         return false;
                 }
 
                 // After a write the status word has been checked above; otherwise the result
                 // depends only on the transmit return code of the key load.
-                if (read_only == 0) return true;
+                if (transmitResult == 0) return true;
                 else return false;
             }
             finally { UpdateButtons(ReaderIndex); }

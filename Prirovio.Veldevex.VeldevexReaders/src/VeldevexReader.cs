@@ -205,17 +205,16 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 int index = 0;
 
                 StringBuilder sb = new StringBuilder();
-                // Holds the transmit return code, not a flag. The initial 0xDE is overwritten by
-                // the first transmit.
-                UInt32 read_only = 0xDE;
+                // The initial 0xDE is overwritten by the first transmit.
+                UInt32 transmitResult = 0xDE;
                 // Load Authentication Keys
 
                 cmd = Convert.ToString($"FF 82 00 60 06 ") + m_activeKey;    // Key Structure =00, Key Number =00
                 commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
                 // check if a success status has been returned
-                if (read_only == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                if (transmitResult == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
                 {
                     // Authenticate against the Address register of the data you want to read
 
@@ -228,10 +227,10 @@ namespace Prirovio.Veldevex.VeldevexReaders
                     // bytes that follow.
                     cmd = "FF 86 00 00 05 01 00 " + $"{BlockNumber:X2} " + "60 01";    // Authenticate 8 records starting at Address (3 to 0), device 00 and keyNumber 00 and address to be 00 using key A				
                     commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                    read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                    transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
                     // check if a success status has been returned
-                    if (read_only == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                    if (transmitResult == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
                     {
                         commandLength = 0;
                         receivedLength = intBufferSize;
@@ -241,8 +240,8 @@ namespace Prirovio.Veldevex.VeldevexReaders
                         // Lc 0x10 requires BlockData to format to exactly 16 hex bytes.
                         cmd = Convert.ToString($"FF D6 00 {BlockNumber:X2} " + "10 ") + formatString(BlockData).Trim();
                         commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                        read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
-                        if (read_only == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                        transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                        if (transmitResult == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
                             return true;
                         else
                             return false;
@@ -270,17 +269,17 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 TReaderObject ReaderObject = (TReaderObject)mReaderList[ReaderIndex];
                 string cmd = "";
                 StringBuilder sb = new StringBuilder();
-                UInt32 read_only = 0xDE;
+                UInt32 transmitResult = 0xDE;
                 int iSelector = SectionNumber;
 
                 // Load Authentication Keys
 
                 cmd = Convert.ToString($"FF 82 00 60 06 ") + m_activeKey;    // Key Structure = 00, Key Number = 00
                 commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
                 // check if a success status has been returned
-                if (read_only == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
+                if (transmitResult == 0 && ReceivedByteArray[0] == 0x90 && ReceivedByteArray[1] == 0x00)
                 {
                     commandLength = 0;
                     receivedLength = intBufferSize;
@@ -303,15 +302,15 @@ namespace Prirovio.Veldevex.VeldevexReaders
                         cmd = Convert.ToString($"FF D7 00 {iSelector:X2} " + " F0 ") + BlockData;
                     }
                     commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
-                    read_only = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
+                    transmitResult = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
-                    if (read_only != 0 || ReceivedByteArray[0] != 0x90 || ReceivedByteArray[1] != 0x00)
+                    if (transmitResult != 0 || ReceivedByteArray[0] != 0x90 || ReceivedByteArray[1] != 0x00)
                         return false;
                 }
 
                 // The write's status word is checked above; here only the transmit return code is
                 // judged. If the key load fails, its nonzero code makes this return false.
-                if (read_only == 0) return true;
+                if (transmitResult == 0) return true;
                 else return false;
             }
             finally { UpdateButtons(ReaderIndex); }

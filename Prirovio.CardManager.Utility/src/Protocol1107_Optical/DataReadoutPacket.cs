@@ -38,12 +38,10 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
                 if (blockSplitted.Length < 3)
                     continue;
 
-                // Despite the name, dateStr holds the part before '(', which is stored in the
-                // ObisCode column.
-                string dateStr = blockSplitted[0];
+                string obisCode = blockSplitted[0];
                 string valueStr = blockSplitted[1];
-                string uniteStr = blockSplitted[2];
-                values.Rows.Add(dateStr, valueStr,uniteStr);
+                string unitStr = blockSplitted[2];
+                values.Rows.Add(obisCode, valueStr, unitStr);
             }
         }
 
