@@ -273,8 +273,7 @@ namespace Prirovio.CardManager.Utility
                         }
 
                         FireActionOccured("Writing on Card");
-                        bool writeOk = CardReader.Write(bufferArr);
-                        anyWriteFailed |= !writeOk;
+                        anyWriteFailed |= !CardReader.Write(bufferArr);
                         cardWritingSucceeded = !anyWriteFailed;
 
                         Console.WriteLine(CardReader.GetApduLog());
