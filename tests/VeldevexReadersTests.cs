@@ -1,5 +1,6 @@
 using Prirovio.Veldevex.VeldevexReaders;
 using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -71,7 +72,10 @@ namespace Prirovio.Tests
                 var reader = new CircleReader(0);
                 Assert.True(reader.ConnectExclusive());
                 Assert.Equal("A0A1A2A3", reader.DoReadCard(0, 4));
+                var log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReaderLog.txt");
+                long logged = File.Exists(log) ? new FileInfo(log).Length : 0;
                 Assert.Equal(0, reader.DoPinTest("1234", 2));
+                Assert.DoesNotContain("12-34", File.ReadAllText(log).Substring((int)logged));   // the PIN stays out of the reader log
                 Assert.Equal(0, reader.DoWriteCard(32, "B0B1B2"));
                 Assert.Equal("B0B1B2", reader.DoReadCard(32, 3));
                 Assert.True(reader.Disconnect());
@@ -98,6 +102,9 @@ namespace Prirovio.Tests
                 var reader = new OmniKeyReader(0);
                 Assert.False(reader.ConnectExclusive());
                 Assert.Null(reader.ReadSector(2));
+                Assert.Equal(1, reader.DoPinTest("1234", 2));
+                reader.SelectedReader = -1;
+                Assert.Equal(1, reader.DoPinTest("1234", 2));
             }
         }
     }

@@ -1244,7 +1244,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
         }
         /// <summary>
         /// Returns the MCard status. On a nonzero status, pbAttr is left unchanged. On success,
-        /// pbAttr is set to 3 regardless of what the card returned in RetStr.
+        /// pbAttr is the attribute byte the card returned in RetStr.
         /// </summary>
         public long MCardGetAttribLong(long hMCardContext, short dwAttrId, ref long pbAttr)
         {
@@ -1261,7 +1261,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 MCardGetAttribLong = lReturn;
                 return MCardGetAttribLong;
             }
-            pbAttr = 3;
+            pbAttr = Strings.Asc(RetStr);
             return MCardGetAttribLong;
         }
         /// <summary>

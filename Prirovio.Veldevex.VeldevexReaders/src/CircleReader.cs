@@ -399,8 +399,8 @@ namespace Prirovio.Veldevex.VeldevexReaders
 
                 var objLog = new LogToFile();
                 uint ret = Reader.SCTransmitByForce(Command, Response, Convert.ToUInt32(commandLen), ref lRespLen, slotType);
-                // Full padded buffers are logged, not only the sent and received lengths.
-                objLog.WriteToFile("Command : " + BitConverter.ToString(Command));
+                // Only the command's header (CLA INS P1 P2 Lc) is logged: its data may be a PIN.
+                objLog.WriteToFile("Command : " + BitConverter.ToString(Command, 0, 5));
                 string str = BitConverter.ToString(Response);
                 objLog.WriteToFile("Output buffer : " + BitConverter.ToString(Response));
                 receivedLength = (int)lRespLen;
@@ -440,9 +440,9 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 var Reader = (TReaderObject)mReaderList[ReaderIndex];
 
                 lFEREF = Convert.ToUInt32(TTools.HexStringToByteArray(frame, Command));
-                // The command is logged before sending, so a transmit that throws still leaves the
-                // frame in the log.
-                objLog.WriteToFile("Command : " + BitConverter.ToString(Command));
+                // The command's header is logged before sending, so a transmit that throws still
+                // leaves it in the log; its data (a PIN for a PIN test or change) is not logged.
+                objLog.WriteToFile("Command : " + BitConverter.ToString(Command, 0, 5));
                 uint r = Reader.SCTransmitByForce(Command, Response, lFEREF, ref lRespLen, slotType);
                 receivedLength = (int)lRespLen;
                 Array.Copy(Response, resultBuffer, resultBuffer.Length);

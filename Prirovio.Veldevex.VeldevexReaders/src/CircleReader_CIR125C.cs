@@ -417,9 +417,9 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 // SCTransmitByForce is used here instead of SCTransmit, with the caller's slot
                 // type.
                 uint ret = Reader.SCTransmitByForce(Command, Response, Convert.ToUInt32(commandLen), ref lRespLen, slotType);
-                // The whole 0x10E-byte buffers are logged, including the zero padding after the
-                // real data.
-                objLog.WriteToFile("Command : " + BitConverter.ToString(Command));
+                // Only the command's header (CLA INS P1 P2 Lc) is logged: its data may be a PIN.
+                // The whole 0x10E-byte reply is logged, including the zero padding.
+                objLog.WriteToFile("Command : " + BitConverter.ToString(Command, 0, 5));
                 string str = BitConverter.ToString(Response);
                 objLog.WriteToFile("Output buffer : " + BitConverter.ToString(Response));
                 receivedLength = (int)lRespLen;

@@ -326,8 +326,8 @@ namespace Prirovio.Veldevex.VeldevexReaders
         }
 
         /// <summary>
-        /// Sends one fixed command to the reader and converts the contents of sb to an integer. The
-        /// response to the command is not read into sb.
+        /// Sends one fixed command to the reader; the PIN is not sent, so it is never verified and
+        /// the result is 1 (failure), as it is for a reader index below 0.
         /// </summary>
         public override int DoPinTest(string strPin, long lLen)
         {
@@ -335,7 +335,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
             Byte[] CommandByteArray = new Byte[intBufferSize], ReceivedByteArray = new Byte[intBufferSize];
             try
             {
-                if (ReaderIndex < 0) return Conversions.ToInteger(string.Empty);
+                if (ReaderIndex < 0) return 1;
                 TReaderObject ReaderObject = (TReaderObject)mReaderList[ReaderIndex];
                 string cmd = "";
                 StringBuilder sb = new StringBuilder();
@@ -345,7 +345,7 @@ namespace Prirovio.Veldevex.VeldevexReaders
                 commandLength = Convert.ToUInt32(TTools.HexStringToByteArray(cmd, CommandByteArray));
                 rv = ReaderObject.SCTransmit(CommandByteArray, ReceivedByteArray, commandLength, ref receivedLength);
 
-                return Conversions.ToInteger(sb.ToString());
+                return 1;
             }
             finally { UpdateButtons(ReaderIndex); }
         }
