@@ -4,8 +4,11 @@ using Prirovio.CardManager.CardReaders.Receiver.OmniKeySmartReader;
 using Prirovio.CardManager.CardReaders.Receiver.SmartReaders;
 using Prirovio.CardManager.Core.Abstractions;
 using Prirovio.CardManager.Core.Enums.Card;
+using Prirovio.CardManager.Core.Models;
 using System;
+using System.Collections;
 using System.Linq;
+using System.Text;
 using Xunit;
 
 namespace Prirovio.Tests
@@ -99,7 +102,7 @@ namespace Prirovio.Tests
         [Fact]
         public void DesfireCardGivesDualInterfaceCardReader()
         {
-            using (var device = PcscCard("Virtual PC/SC Reader 0", "3B 81 80 01 80 80", new byte[2048]))
+            using (var device = PcscCard("Virtual PC/SC Reader 0", "3B 81 80 01 80 80", new byte[4096]))
             {
                 device.Write("files", "3040\n");
                 var reader = Detect();
@@ -109,6 +112,15 @@ namespace Prirovio.Tests
                 Assert.True(reader.Write(data));
                 Assert.Equal(data, device.Read("memory").Take(300));
                 Assert.Equal(data, reader.Read(300));
+
+                reader.Connect();
+                Assert.Equal(0, reader.Write((byte)33, 1, new Hashtable { ["1"] = "00112233445566778899AABBCCDDEEFF" }));
+                Assert.Equal("00112233445566778899AABBCCDDEEFF", reader.Read((byte)33)["1"].ToString());   // offset 2048 + 256 + 16
+                // The 17th frame passes the end of the file; the next write starts at 0 again.
+                Assert.ThrowsAny<Exception>(() => reader.Write(Enumerable.Repeat(new ByteBuffer(new byte[255]), 17), true));
+                var hex = string.Concat(data.Take(150).Select(b => b.ToString("X2")));   // frames of hex text: 150 bytes, then 1
+                reader.Write(new[] { new ByteBuffer(Encoding.ASCII.GetBytes(hex)), new ByteBuffer(Encoding.ASCII.GetBytes("FE")) }, false);
+                Assert.Equal(data.Take(150).Concat(new byte[] { 0xFE, 0 }), device.Read("memory").Take(152));
             }
         }
 

@@ -295,12 +295,13 @@ namespace Prirovio.CardManager.CardReaders.Receiver
         }
 
         /// <summary>
-        /// Each frame is appended at the shared Offest, which is reset to 0 only after all frames
-        /// succeed. A failing status throws and leaves Offest mid-stream.
+        /// Each call starts at offset 0 and appends each frame at the shared Offest, which is reset
+        /// to 0 again after all frames succeed. A failing status throws.
         /// </summary>
         public void Write(IEnumerable<ByteBuffer> data, bool convertHexa = true)
         {
             APDUResponse resp;
+            Offest = 0;
             foreach (ByteBuffer frame in data) //Frames
             {
                 if (frame.Count >= 500)
@@ -338,9 +339,9 @@ namespace Prirovio.CardManager.CardReaders.Receiver
                 }
                 else
                 {
-                    resp = ApduPlayer.ProcessCommand("Update Binary", BuildParam(Offest.ToString(), "0", frame.Count.ToString(), frame.ToString()));
-                    // When convertHexa is false, the frame text is treated as hex, so the byte
-                    // offset advances by half the character count.
+                    resp = ApduPlayer.ProcessCommand("Update Binary", BuildParam(Offest.ToString(), "0", (frame.Count / 2).ToString(), frame.ToString()));
+                    // When convertHexa is false, the frame text is treated as hex, so the length
+                    // and the byte offset's advance are half the character count.
                     Offest += (frame.Count) / 2;
                 }
 
@@ -351,7 +352,7 @@ namespace Prirovio.CardManager.CardReaders.Receiver
         }
 
         /// <summary>
-        /// Writes one 16-byte block at the same offset scheme as low sections in Read. The value is
+        /// Writes one 16-byte block at the offset Read uses for its section and block. The value is
         /// zero-padded to 32 hex characters. It returns 0 on success and 1 on a status error or
         /// exception.
         /// </summary>
@@ -360,7 +361,7 @@ namespace Prirovio.CardManager.CardReaders.Receiver
             try
             {
                 #region
-                var offset = (SectionNumber * 4 + BlockNumber) * 16;
+                var offset = SectionNumber > 31 ? 2048 + ((SectionNumber - 32) * 256) + (BlockNumber * 16) : (SectionNumber * 4 + BlockNumber) * 16;
 
 
                 var data = GeneralUtility.CompleteWithZeros(HtData[BlockNumber.ToString()].ToString(), 32);
