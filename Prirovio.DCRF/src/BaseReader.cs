@@ -58,7 +58,7 @@ namespace Prirovio.DCRF
         public static extern uint dc_select(int icdev, long Snr, ref byte[] Size);
 
         [DllImport("DCRF32", CallingConvention = CallingConvention.StdCall)]
-        public static extern int dc_read(int icdev, int _Adr, ref byte[] Data);
+        public static extern int dc_read(int icdev, int _Adr, [Out] byte[] Data);
 
         [DllImport("DCRF32", CallingConvention = CallingConvention.StdCall)]
         public static extern int dc_pro_command(int icdev, byte slen, byte[] sendbuffer, ref byte rlen, ref byte[] databuffer, byte timeout);

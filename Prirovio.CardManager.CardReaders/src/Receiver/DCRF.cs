@@ -43,7 +43,7 @@ namespace Prirovio.CardManager.CardReaders.Receiver
         public static extern uint dc_select(int icdev, long Snr, ref byte[] Size);
 
         [DllImport("DCRF32", EntryPoint = "dc_read")]
-        public static extern int dc_read(int icdev, int _Adr, ref byte[] Data);
+        public static extern int dc_read(int icdev, int _Adr, [Out] byte[] Data);
 
         /// <summary>
         /// Two overloads share the dc_pro_command entry. The one with the [Out] byte[] receive
