@@ -51,12 +51,15 @@ namespace Prirovio.Tests
             }
         }
 
-        [Fact]
-        public void Write1107OpticalSendsTheCommandsInOrder()
+        [Theory]
+        [InlineData("1")]   // a little-endian meter
+        [InlineData("0")]   // a big-endian meter: the authentication's ids go big endian
+        public void Write1107OpticalSendsTheCommandsInOrder(string endian)
         {
             using (var device = new Device())
             {
                 device.Write("meter", "42");
+                device.Write("meter.endian", endian);
 
                 var reply = WithMeter(device, port => new { method = MethodType.Write1107, comPort = port, cardBuffer = new { emg1107BufferList = new { a = Convert.ToBase64String(new byte[] { 0x10, 0x20 }), b = Convert.ToBase64String(new byte[] { 0x30 }) } } });
 

@@ -23,7 +23,7 @@
  * Y '0' or '2' gets the 53-byte new data list (type 30: the endian byte, the machine's date and
  * time, the record counts, the meter id as serial number; the rest zero), then the
  * binary packets, STX len(2, LE) type payload '!' CR LF ETX BCC: type 0 ends the session;
- * type 2, authentication with the meter id (LE) and the date of the new data list, and then
+ * type 2, authentication with the meter id (meter's order) and the date of the new data list, and then
  * type 1, commands, get ACK 'A' CR LF; a data request gets a reply of its own type with its
  * records: all for types 3-5; for 6-10 the next batch (31, 24, 20, 34 or 17, 34 records); for
  * 11-15 the index and count it carries. A packet with a bad frame, BCC, length or type, a
@@ -205,7 +205,8 @@ int main(void)
             } else if (type == 0) {
                 state = IDLE;
             } else if (type == 2 && len == 14) {
-                unsigned got = pkt[3] | pkt[4] << 8 | pkt[5] << 16 | (unsigned)pkt[6] << 24;
+                unsigned got = little ? pkt[3] | pkt[4] << 8 | pkt[5] << 16 | (unsigned)pkt[6] << 24
+                                      : (unsigned)pkt[3] << 24 | pkt[4] << 16 | pkt[5] << 8 | pkt[6];
                 authed = got == (unsigned)id && !memcmp(pkt + 11, date, 3);
                 reply(authed ? 'A' : 'R');
             } else if (type == 1 && len > 5 && authed) {

@@ -12,7 +12,8 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
     {
         /// <summary>
         /// Type 2 is authentication. The block is 14 bytes: length(2), type(1), meter id(4),
-        /// department(2), operator(2), then day, month and year at one byte each.
+        /// department(2), operator(2), then day, month and year at one byte each. The ids are in the
+        /// meter's byte order; the length is little endian.
         /// </summary>
         private const int Type = 2;
 
@@ -49,11 +50,11 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
             data.Add((byte)Type);
 
             //4 bytes
-            data.AddRange(Converter.GetBytes(meterId, false));
+            data.AddRange(Converter.GetBytes(meterId, endianType == EndianTypes.BigEndian));
             //2 bytes
-            data.AddRange(Converter.GetBytes(departmentId, false));
+            data.AddRange(Converter.GetBytes(departmentId, endianType == EndianTypes.BigEndian));
             //2 bytes
-            data.AddRange(Converter.GetBytes(operatorId, false));
+            data.AddRange(Converter.GetBytes(operatorId, endianType == EndianTypes.BigEndian));
             //1 byte
             data.Add(day);
             //1 byte

@@ -346,9 +346,8 @@ namespace Prirovio.CardManager.Utility.Protocol1107_Optical
                 // The configuration buffer is appended to the caller's list, so the caller's list
                 // grows by one entry on every call.
                 Commands.Add(ConfigurationBuffer);  //not included with the enum commands
-                // The MeterType argument is overridden here, so every command in this overload is
-                // built big endian.
-                MeterType = 1;
+                // Endianness follows the MeterType argument: 0 gives little endian and anything
+                // else big endian.
                 for (int i = 0; i < Commands.Count; i++)
                 {
                     DataCommandPacket pkt2 = new DataCommandPacket(Commands[i], OperatorId, MeterType == 0 ? EndianTypes.LittleEndian : EndianTypes.BigEndian);
