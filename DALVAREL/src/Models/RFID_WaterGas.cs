@@ -53,15 +53,17 @@ namespace DALVAREL.Models
         /// <summary>
         /// Loads the raw buffer stored under the "CardBuffer" key into virtualCard. Every Read*
         /// method depends on this having run first. A missing key makes First() throw, and the
-        /// exception is passed on to the caller.
+        /// exception is passed on to the caller. Returns whether the buffer was read into the
+        /// virtual card.
         /// </summary>
-        public void PrepareVirtualCard(List<KeyValuePair<string, byte[]>> bufferData, bool lastestReadingMeter = false)
+        public bool PrepareVirtualCard(List<KeyValuePair<string, byte[]>> bufferData, bool lastestReadingMeter = false)
         {
             var cardBuffer = bufferData.Where(kvp => kvp.Key == "CardBuffer").First().Value;
             // The first argument is the hex-text length: two characters per byte, so a
             // 1024-byte buffer gives 2048.
             var readParams = new PaymentIntegrator(cardBuffer.Length * 2, DALVAREL.Common.CommonOperations.GetTotalBufferSector(cardBuffer.Length), cardBuffer.Length, false, false);
             var result = virtualCard.GetVirtualCardFromToken(readParams, Bravovio1107Utility.ToHexString(cardBuffer), lastestReadingMeter);
+            return result;
         }
 
         public DALVAREL.Models.CardID ReadCardInfo()

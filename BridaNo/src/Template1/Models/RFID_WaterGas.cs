@@ -37,10 +37,11 @@ namespace Template1.Models
         #region Override Functions
 
         /// <summary>
-        /// This Function will Prepare Virtual Card Using Cardbuffer.
+        /// This Function will Prepare Virtual Card Using Cardbuffer, and tells whether the card
+        /// buffer was read into the virtual card.
         /// </summary>
         /// <param name="bufferData"></param>
-        public void PrepareVirtualCard(List<KeyValuePair<string, byte[]>> bufferData, bool isVendingCorrection = false)
+        public bool PrepareVirtualCard(List<KeyValuePair<string, byte[]>> bufferData, bool isVendingCorrection = false)
         {
             // First() throws when there is no "CardBuffer" entry, and the exception is passed on
             // to the caller.
@@ -49,6 +50,7 @@ namespace Template1.Models
             // byte, so its length is twice the byte count.
             PaymentIntegrator paymentIntegrator = new PaymentIntegrator(cardBuffer.Length * 2, GetTotalBufferSector(cardBuffer.Length), cardBuffer.Length, false, false);
             bool isSuccessful = virtualCard.GetVirtualCardFromToken(paymentIntegrator, cardBuffer.ToHexString(), false);
+            return isSuccessful;
         }
 
         /// <summary>
